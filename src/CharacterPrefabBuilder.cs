@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEditor;
+
+/// <summary>
+/// No members; only gives the asset type a name.
+/// </summary>
+public class CharacterPrefabBuilder : ScriptableObject
+{}

@@ -1,0 +1,10 @@
+using FrontendFramework.UI.Components.Controls;
+using UnityEngine.UI;
+
+/// <summary>
+/// Dynamic control backed by a slider.
+/// </summary>
+public class DynamicSlider : DynamicControl
+{
+	public Slider Slider;
+}

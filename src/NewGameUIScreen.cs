@@ -1,0 +1,13 @@
+using UnityEngine;
+using FrontendFramework.Tasks;
+using FrontendFramework.Tasks.CoreTasks;
+using FrontendFramework.Tasks.UIManagerTasks;
+using FrontendFramework.Tasks.UIScreenRendererTasks;
+
+public class NewGameUIScreen : BaseMainMenuUIScreen
+{
+    /// <summary>
+    /// A public parameterless constructor is kept for serialization.
+    /// </summary>
+    public NewGameUIScreen(){/*Stub for Serialization */}
+}

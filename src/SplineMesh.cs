@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+using Panoply;
+
+/// <summary>
+/// A generated mesh that never casts shadows.
+/// </summary>
+public class SplineMesh : GeneratedMeshBase {
+  protected override ShadowCastingMode CastShadows {
+    get {
+      return ShadowCastingMode.Off;
+    }
+  }
+}
