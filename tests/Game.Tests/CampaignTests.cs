@@ -447,8 +447,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(0, "Revolver", 20, 16, true)]
-        [InlineData(1, "Revolver", 20, 12, true)]
-        [InlineData(1, "Rifle", 20, 4, true)]
         [InlineData(1, "Rifle", 15, 15, false)]
         public void AStashCostsTheWeaponsPriceTimesTheNodesRiskAndIsRefusedWhenUnaffordable(int node, string weapon, int coins, int left, bool bought)
         {

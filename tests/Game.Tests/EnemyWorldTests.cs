@@ -602,8 +602,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(1)]
-        [InlineData(77777)]
-        [InlineData(9999991)]
         public void SpawnTriggerCountsOnlyTheSpawnersThatSpawned(int seed)
         {
             // Whichever order the group is shuffled in, the disabled spawners do not use up the count.

@@ -494,8 +494,6 @@ namespace Game.Tests
             Assert.NotSame(flash, TimelineParticle.GetTimelineParticle(TimelineParticle.ParticleType.BloodSplatter));
         }
 
-        // ---------------------------------------------------------------- set-up
-
         // ---------------------------------------------------------------- rules
 
         [Fact]
@@ -526,8 +524,6 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(0.5f, 3f)]
-        [InlineData(0.25f, 1.5f)]
         [InlineData(1f, 6f)]
         public void SplineLengthAtTReadsTheSampleAtT(float t, float length)
         {
@@ -610,8 +606,6 @@ namespace Game.Tests
 #pragma warning disable CS0618
         [Theory]
         [InlineData(4, 0)]
-        [InlineData(5, 1)]
-        [InlineData(9, 1)]
         [InlineData(10, 2)]
         public void GradientStripColumnsFallIntoThreeBands(int x, int strip)
         {

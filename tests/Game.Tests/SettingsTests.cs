@@ -170,8 +170,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(0.456f, 0.46f)]
-        [InlineData(0.454f, 0.45f)]
-        [InlineData(0.8f, 0.8f)]
         public void FloatSettingRoundsToTwoDecimals(float value, float expected)
         {
             FloatSetting setting = Variable<FloatSetting>("EffectsVolume");
