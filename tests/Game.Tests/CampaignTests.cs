@@ -307,7 +307,7 @@ namespace Game.Tests
         /// <summary>Picks the map on the location select screen and confirms with the difficulty's button.</summary>
         static void ReplayLocation(int map, string difficultyButton)
         {
-            Shell.Click(Shell.ActiveScreen.GetComponentsInChildren<LocationSelectItem>()[map].gameObject);
+            Shell.Click(Shell.ActiveScreen.GetComponentsInChildren<LocationSelectItem>()[map].transform.Find("Unlocked").gameObject);
             Shell.ClickOnScreen("Warning/" + difficultyButton);
         }
 
@@ -427,6 +427,27 @@ namespace Game.Tests
         {
             LocationSelectScreen screen = ToLocationSelect(maxMapIndex);
             Assert.Equal(unlocked, screen.GetComponentsInChildren<LocationSelectItem>().Select(i => i.transform.Find("Unlocked").gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void ALockedLocationTakesNoClick()
+        {
+            LocationSelectScreen screen = ToLocationSelect(0);
+            LocationSelectItem[] items = screen.GetComponentsInChildren<LocationSelectItem>();
+
+            Shell.Click(items[1].gameObject);
+            Assert.False(screen.transform.Find("Warning").gameObject.activeSelf);
+            Shell.Click(items[0].transform.Find("Unlocked").gameObject);
+            Assert.True(screen.transform.Find("Warning").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BackOnLocationSelectReturnsToNewGame()
+        {
+            ToLocationSelect(0);
+
+            Shell.ClickOnScreen("Back");
+            Assert.True(Shell.RunUntil(() => Shell.IsActive("NewGame") && Shell.Idle));
         }
 
 
