@@ -81,6 +81,7 @@ public class IngameMenuScreen : UIScreen
         {
             UIManager.GetShellComponent("PauseOverlay").Hide();
             TimelineHandler.Instance.MenuSetPause(false);
+            FindObjectOfType<LevelHandler>().PauseActive = false;
             UIManager.DisableCurrentActiveScreneImmediatly(true);
             this.disabling = false;
         }));

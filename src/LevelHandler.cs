@@ -88,12 +88,10 @@ public class LevelHandler : MonoBehaviour
         if (!Input.GetKeyDown(KeyCode.Escape))
             return;
 
-        // The open menu closes itself on Escape; this only follows it.
+        // The open pause menu, or its settings page, handles Escape; the menu clears PauseActive
+        // when it closes.
         if (PauseActive)
-        {
-            PauseActive = false;
             return;
-        }
 
         if (TutorialHandler.Instance.IsTutorialBeingDisplayed() || PlayerActor.Instance.IsDead())
             return;

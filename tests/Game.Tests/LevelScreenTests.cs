@@ -105,5 +105,33 @@ namespace Game.Tests
             Assert.True(Shell.RunUntil(() => Shell.IsActive("MainMenu") && Shell.Idle));
             Assert.Null(LevelHandler.Instance);
         }
+
+        static void PressEscape()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.Step();
+            Input.SetKey(KeyCode.Escape, false);
+        }
+
+        [Fact]
+        public void EscapeClosesThePauseMenuAfterItsSettingsPage()
+        {
+            InCampaign(GameDifficulty.Normal);
+            LevelScene level = LevelScene.InScene(Scene, new LevelScene.Options().NoEnemies());
+
+            PressEscape();
+            Assert.True(Shell.RunUntil(() => Shell.IsActive("IngameMenu") && Shell.Idle));
+            Shell.ClickOnScreen("SettingsButton");
+            Assert.True(Shell.RunUntil(() => Shell.IsActive("Settings") && Shell.Idle));
+            PressEscape();
+            Shell.ClickOnScreen("Back");
+            Assert.True(Shell.RunUntil(() => Shell.IsActive("IngameMenu") && Shell.Idle));
+
+            PressEscape();
+            Assert.True(Shell.RunUntil(() => !Shell.IsActive("IngameMenu") && Shell.Idle));
+            Assert.False(Shell.RunUntil(() => Shell.IsActive("IngameMenu"), 30));
+            Assert.False(level.Level.PauseActive);
+            Assert.False(level.Timeline.MenuPaused());
+        }
     }
 }
