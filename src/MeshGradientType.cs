@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Writes the 0..1 gradient values, shaped by the curve, into the channels selected by x/y/z/w.
 /// </summary>
+[System.Serializable]
 public class MeshGradientType  {
   public enum GradientType {
     Color,
