@@ -9,7 +9,7 @@ public class CameraOcclusionObjects : MonoBehaviour
     [SerializeField] private Renderer[] _hide;
     [SerializeField] private Renderer[] _reveal;
 
-    private bool _active;
+    private bool _active = true;
     public bool Active
     {
         set
@@ -39,10 +39,11 @@ public class CameraOcclusionObjects : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts in the inactive state to match _active defaulting to false.
+    /// Starts in the active state to match _active defaulting to true; the camera's ray hides what
+    /// it passes through.
     /// </summary>
     void Start()
     {
-        SetRenderers( false );
+        SetRenderers( true );
     }
 }

@@ -308,7 +308,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CameraOcclusionHidesWhatItsRayHitsAndShowsItAgain()
+        public void CameraOcclusionShowsWhatItsRayMissesHidesWhatItHitsAndShowsItAgain()
         {
             GameObject eye = new GameObject("Camera");
             Inspector.Set(eye.AddComponent<CameraOcclusion>(), "_layer", (LayerMask)(1 << 9));
@@ -322,13 +322,9 @@ namespace Game.Tests
             CameraOcclusionObjects occluder = wallObject.AddComponent<CameraOcclusionObjects>();
             Inspector.Set(occluder, "_hide", new Renderer[] { wall });
             Inspector.Set(occluder, "_reveal", new Renderer[] { cutaway });
+            eye.transform.position = new Vector3(10f, 0f, 0f);
             wallObject.SetActive(true);
 
-            Frames(3);
-            Assert.Equal(ShadowCastingMode.ShadowsOnly, wall.shadowCastingMode);
-            Assert.True(cutaway.enabled);
-
-            eye.transform.position = new Vector3(10f, 0f, 0f);
             Frames(3);
             Assert.True(occluder.Active);
             Assert.Equal(ShadowCastingMode.On, wall.shadowCastingMode);
@@ -338,6 +334,12 @@ namespace Game.Tests
             Frames(3);
             Assert.False(occluder.Active);
             Assert.Equal(ShadowCastingMode.ShadowsOnly, wall.shadowCastingMode);
+            Assert.True(cutaway.enabled);
+
+            eye.transform.position = new Vector3(10f, 0f, 0f);
+            Frames(3);
+            Assert.True(occluder.Active);
+            Assert.Equal(ShadowCastingMode.On, wall.shadowCastingMode);
         }
 
         [Fact]
