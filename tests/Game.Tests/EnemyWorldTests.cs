@@ -138,6 +138,15 @@ namespace Game.Tests
             Assert.Equal("Spawn", level.ContainerOf(enemy).m_Action.m_Name);
             Frames(30);
             Assert.NotEqual(door_yaw, door.transform.eulerAngles.y, 1);
+
+            // The spawn action's offset starts the enemy behind the door; it steps onto the hex
+            // and the door closes behind it.
+            level.RunUntilPaused();
+            Wait(level);
+            Assert.True(LevelScene.RunUntil(() => !enemy.IsInSpawnAction(), 120));
+            Assert.Equal(0f, Vector3.Distance(level.Hex(6, 6).GetHexObject().transform.position, enemy.transform.position), 2);
+            Frames(30);
+            Assert.Equal(door_yaw, door.transform.eulerAngles.y, 1);
         }
 
         [Fact]
