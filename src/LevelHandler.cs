@@ -106,7 +106,8 @@ public class LevelHandler : MonoBehaviour
 
     /// <summary>
     /// Starts the level, from its start state or, given a save, from the saved state. The player's
-    /// loadout and the level statistics come from the MetagameManager's GameData when there is one.
+    /// loadout, the current node's stash and the level statistics come from the MetagameManager's
+    /// GameData when there is one.
     /// Expects every ActorSpawner and pickup to have run Start.
     /// </summary>
     public void LoadMap(SaveGame save_game = null)
@@ -175,6 +176,21 @@ public class LevelHandler : MonoBehaviour
         {
             m_WeaponSpawns[i].Initialize("spawn " + i);
             RecordWeaponForReplay(m_WeaponSpawns[i], player);
+        }
+        // A campaign node's stash: its bandages join the loadout's, and its weapons lie by the
+        // player at the entry point, recorded for the replay as the spawns are.
+        NodeData node = (save_game == null && game_data != null) ? game_data.CurrentNode : null;
+        if (node != null)
+        {
+            player.AddHealthResource(node.GetStashedPainkillerCount());
+            List<WeaponData> stashed_weapons = node.GetStashedWeapons();
+            if (stashed_weapons != null)
+            {
+                foreach (WeaponData weapon_data in stashed_weapons)
+                {
+                    AddDroppedWeapon(weapon_data.GetNewWeapon(true), player.GetLocation(), player);
+                }
+            }
         }
         if (save_game != null)
         {

@@ -275,6 +275,14 @@ public class PlayerActor : Actor
 
 		InitializeStats();
 	}
+	/// <summary>
+	/// Adds bandages (stashed at the campaign node) to the health resource the loadout gave.
+	/// </summary>
+	public void AddHealthResource(int count)
+	{
+		m_HealthResource += count;
+		m_StatDisplay.SetHealth(m_Health, GetMaxHealth(), GetHealthResourceValue());
+	}
 	public override void InitializeForReplay()
 	{
 		base.InitializeForReplay();

@@ -119,6 +119,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheNodesStashWaitsInItsLevelForThePlayerToTake()
+        {
+            CampaignScene.ToMainMenu();
+            CampaignScene.NewCampaign();
+            CampaignScene.ClickNode(0);
+            MetamapNodeControl node = CampaignScene.Node(0);
+            Shell.Click(node.ContextMenu.WeaponControls.Single(c => c.WeaponData.m_DisplayName == "Shotgun").gameObject);
+            Shell.Click(node.ContextMenu.ModificationControlls[0].gameObject);
+            CampaignScene.CommitPlan();
+            CampaignScene.PlayNode(0);
+
+            // The stashed bandage joins the loadout's two; the shotgun lies at the entry, under the player.
+            PlayerActor player = CampaignScene.Level.Player;
+            Assert.Equal(2 + 1, player.GetHealthResource());
+            Assert.Equal("Shotgun", LevelHandler.Instance.GetWeaponSpawn(player.GetLocation()).GetWeapon().m_DisplayName);
+            // The player is offered it once the first action is done, as for a weapon dropped under him.
+            CampaignScene.Level.UseButton("wait");
+            CampaignScene.Level.RunUntilPaused();
+            ActionButton pickup = Object.FindObjectsOfType<ActionButton>().Single(b => b.GetActionName() == "pickup_weapon");
+            LevelScene.PointerEnter(pickup);
+            LevelScene.PointerClick(pickup);
+            CampaignScene.Level.RunUntilPaused();
+            Assert.Equal("shotgun", player.GetWeapon().m_WeaponData);
+        }
+
+        [Fact]
         public void BuyingASuitItemSpendsCoinsAndAddsItsPower()
         {
             CampaignScene.ToMainMenu();
