@@ -420,8 +420,8 @@ public class ReplayHandler : MonoBehaviour
 
     /// <summary>
     /// Cuts short any of the actor's markers still running at the current time, so they end now.
-    /// Moves are set to end at the given pose. The backward scan stops at the first marker that has
-    /// already ended.
+    /// Moves are set to end at the given pose. Markers that have already ended, such as zero-length
+    /// ones, are skipped.
     /// </summary>
     public void SetInterrupt( string _actor, Vector3 pos, Quaternion rot )
     {
@@ -435,8 +435,6 @@ public class ReplayHandler : MonoBehaviour
 
             if ( cur.m_Timestamp + cur.m_Duration <= current_time )
             {
-                // Setting i to 0 with continue ends the loop after this pass.
-                i = 0;
                 continue;
             }
 

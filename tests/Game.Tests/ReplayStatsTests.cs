@@ -314,6 +314,30 @@ namespace Game.Tests
             Assert.Equal(new[] { "Start", "End" }, Changes(seen.Select(s => s.Value)));
         }
 
+        [Fact]
+        public void AMoveCutShortInPlayStopsInTheReplayWhereItStopped()
+        {
+            LevelScene level = StartInCampaign(new LevelScene.Options().NoEnemies().Enemy(5, 4).Enemy(2, 5), AddReplay);
+            CompActor near = level.Enemies.First(e => e.GetLocation().Equals(new HexCoordinates(2, 5)));
+            CompActor far = level.Enemies.First(e => e != near);
+            // The player shoots the near goon twice. Meanwhile both goons step for the same hex: the far
+            // goon's move is cut short as it starts (a move conflict) and it stands there until the pause.
+            UnityEngine.Random.InitState(1);
+            for (int i = 0; i < 2; i++)
+            {
+                level.SelectEnemy(near);
+                level.UseButton("shoot");
+                Assert.True(level.RunUntilPaused());
+            }
+            double paused_at = level.Timeline.GetTime();
+            Vector3 stopped = far.transform.position;
+
+            level.Replay.StartReplay();
+            Assert.True(LevelScene.RunUntil(() => Inspector.Get<double>(level.Replay, "m_Time") >= paused_at));
+
+            Assert.Equal(stopped, far.transform.position);
+        }
+
         // ---- Rules: challenges start and reset ----
 
         static string Percent(ChallengeHandler handler, string id)
