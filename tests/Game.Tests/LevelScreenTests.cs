@@ -78,9 +78,7 @@ namespace Game.Tests
             InCampaign(GameDifficulty.Normal);
             LevelScene level = LevelScene.InScene(Scene, new LevelScene.Options().NoEnemies());
 
-            Input.SetKey(KeyCode.Escape, true);
-            EngineLoop.Step();
-            Input.SetKey(KeyCode.Escape, false);
+            PressEscape();
             Assert.True(Shell.RunUntil(() => Shell.IsActive("IngameMenu") && Shell.Idle));
             Assert.True(level.Level.PauseActive);
 
@@ -88,18 +86,13 @@ namespace Game.Tests
             Assert.True(Shell.RunUntil(() => !Shell.IsActive("IngameMenu") && Shell.Idle));
             Assert.False(level.Level.PauseActive);
 
-            level.Level.PauseActive = false;
-            Input.SetKey(KeyCode.Escape, true);
-            EngineLoop.Step();
-            Input.SetKey(KeyCode.Escape, false);
+            PressEscape();
             Assert.True(Shell.RunUntil(() => Shell.IsActive("IngameMenu") && Shell.Idle));
             Shell.ClickOnScreen("RestartButton");
             Assert.True(Shell.RunUntil(() => LevelScene.Current != level && LevelScene.Current != null && Shell.Idle && !Shell.IsActive("IngameMenu")));
             Assert.True(Inspector.Get<bool>(LevelScene.Current.Level, "m_LevelStarted"));
 
-            Input.SetKey(KeyCode.Escape, true);
-            EngineLoop.Step();
-            Input.SetKey(KeyCode.Escape, false);
+            PressEscape();
             Assert.True(Shell.RunUntil(() => Shell.IsActive("IngameMenu") && Shell.Idle));
             Shell.ClickOnScreen("QuitButton");
             Assert.True(Shell.RunUntil(() => Shell.IsActive("MainMenu") && Shell.Idle));
