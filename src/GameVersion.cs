@@ -51,11 +51,6 @@ public class GameVersion : ScriptableObject
         get { return m_IsWatermarked; }
     }
 
-    public override string ToString()
-    {
-        return ToString(true, true, true);
-    }
-
     /// <summary>
     /// E.g. "0.4.2b (1a2b3c4) 2019-05-01" with everything included, "0.4.2" with nothing.
     /// </summary>

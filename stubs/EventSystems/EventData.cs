@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 
         public InputButton button = InputButton.Left;
-        public Vector2 position;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }

@@ -32,8 +32,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 
-        public bool alreadySelecting { get { return m_SelectionGuard; } }
-
         protected override void OnEnable() { s_Systems.Remove(this); s_Systems.Add(this); }
 
         protected override void OnDisable() { s_Systems.Remove(this); }

@@ -10,7 +10,4 @@ public class GraphVisualizerClient
     {
         if (!s_Graphs.Contains(graph)) s_Graphs.Add(graph);
     }
-
-    /// <summary>The graphs shown so far.</summary>
-    public static IEnumerable<PlayableGraph> GetGraphs() { return s_Graphs; }
 }

@@ -18,12 +18,6 @@ namespace ProBuilder.Core
 
         public List<Vector4> uv3 { get { return _uv3; } }
 
-        /// <summary>Stand-in only: sets the vertex positions.</summary>
-        public void SetVertices(Vector3[] vertices) { _vertices = vertices == null ? new Vector3[0] : (Vector3[])vertices.Clone(); }
-
-        /// <summary>Stand-in only: sets the vertex colours.</summary>
-        public void SetColors(Color[] colors) { _colors = colors == null ? null : (Color[])colors.Clone(); }
-
         /// <summary>Channel 0 is uv (x, y kept), channel 2 is uv3; channel 1 is the lightmap channel and is refused, as are others.</summary>
         public void SetUVs(int channel, List<Vector4> uvs)
         {

@@ -52,12 +52,6 @@ namespace Rewired
                     m_Categories.Clear();
                     m_AllEnabled = state;
                 }
-
-                /// <summary>Stand-in only: whether the maps of a category were last set enabled.</summary>
-                public bool GetMapsEnabled(int categoryId)
-                {
-                    return m_Categories.TryGetValue(categoryId, out bool state) ? state : m_AllEnabled;
-                }
             }
 
             private readonly MapHelper m_Maps = new MapHelper();
@@ -92,7 +86,6 @@ namespace Rewired
 
         public bool GetButton(string actionName) { ActionState s = Find(actionName); return s != null && s.pressed; }
         public bool GetButtonDown(string actionName) { ActionState s = Find(actionName); return s != null && s.pressed && ThisFrame(s); }
-        public bool GetButtonUp(string actionName) { ActionState s = Find(actionName); return s != null && !s.pressed && ThisFrame(s); }
         public float GetAxis(string actionName) { ActionState s = Find(actionName); return s != null ? s.axis : 0f; }
 
         public bool GetAnyButtonDown()

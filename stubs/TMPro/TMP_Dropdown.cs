@@ -15,7 +15,6 @@ namespace TMPro
         {
             [SerializeField] private string m_Text;
 
-            public OptionData() { }
             public OptionData(string text) { m_Text = text; }
 
             public string text { get { return m_Text; } set { m_Text = value; } }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Selectable, Navigation and ColorBlock (Unity UI): keeps interactable, navigation, transition and
-// colours, tracks pointer/selection state and calls DoStateTransition on each state change; nothing is drawn.
+// Stand-in for UnityEngine.UI.Selectable, Navigation and ColorBlock (Unity UI): keeps interactable, navigation and transition,
+// tracks pointer/selection state and calls DoStateTransition on each state change; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -47,7 +47,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerEnterHandler, IPointerExitHandler,
         ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
@@ -56,7 +56,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
-        [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private bool m_Interactable = true;
 
         private bool isPointerInside;
@@ -65,7 +64,6 @@ namespace UnityEngine.UI
 
         public Navigation navigation { get { return m_Navigation; } set { if (Set(ref m_Navigation, value)) OnSetProperty(); } }
         public Transition transition { get { return m_Transition; } set { if (Set(ref m_Transition, value)) OnSetProperty(); } }
-        public ColorBlock colors { get { return m_Colors; } set { if (Set(ref m_Colors, value)) OnSetProperty(); } }
 
         public bool interactable
         {
@@ -136,26 +134,12 @@ namespace UnityEngine.UI
             DoStateTransition(currentSelectionState, false);
         }
 
-        public virtual void Select()
-        {
-            EventSystem system = EventSystem.current;
-            if (system == null || system.alreadySelecting) return;
-            system.SetSelectedGameObject(gameObject);
-        }
-
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
             isPointerDown = true;
-            EvaluateAndTransitionToSelectionState();
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = false;
             EvaluateAndTransitionToSelectionState();
         }
 

@@ -28,24 +28,19 @@ public enum AkActionOnEventType
 
 public static class AkSoundEngine
 {
-    /// <summary>Stand-in only: one posted event or trigger, or one action executed on an event.</summary>
+    /// <summary>Stand-in only: one posted event or trigger.</summary>
     public class Record
     {
         public uint Id;                 // event or trigger id
         public string Name;             // known name of the id, or null
         public GameObject GameObject;
         public uint PlayingId;          // posted events only
-        public AkActionOnEventType Action;
-        public int TransitionDuration;
-        public AkCurveInterpolation Curve;
     }
 
     /// <summary>Stand-in only: events posted, in order.</summary>
     public static readonly List<Record> PostedEvents = new List<Record>();
     /// <summary>Stand-in only: triggers posted, in order.</summary>
     public static readonly List<Record> PostedTriggers = new List<Record>();
-    /// <summary>Stand-in only: actions executed on events (Stop ...), in order.</summary>
-    public static readonly List<Record> EventActions = new List<Record>();
     /// <summary>Stand-in only: global RTPC values by id.</summary>
     public static readonly Dictionary<uint, float> GlobalRTPCValues = new Dictionary<uint, float>();
     /// <summary>Stand-in only: RTPC values set on one game object, by (id, object).</summary>
@@ -61,7 +56,7 @@ public static class AkSoundEngine
     /// <summary>Stand-in only: clears every record and value.</summary>
     public static void ResetStandIn()
     {
-        PostedEvents.Clear(); PostedTriggers.Clear(); EventActions.Clear();
+        PostedEvents.Clear(); PostedTriggers.Clear();
         GlobalRTPCValues.Clear(); GameObjectRTPCValues.Clear(); States.Clear(); Switches.Clear();
         s_NextPlayingId = 1;
     }
@@ -103,7 +98,6 @@ public static class AkSoundEngine
     public static AKRESULT ExecuteActionOnEvent(uint in_eventID, AkActionOnEventType in_ActionType, GameObject in_gameObjectID, int in_uTransitionDuration, AkCurveInterpolation in_eFadeCurve)
     {
         if (in_eventID == 0) return AKRESULT.AK_Fail;
-        EventActions.Add(new Record { Id = in_eventID, Name = NameOf(in_eventID), GameObject = in_gameObjectID, Action = in_ActionType, TransitionDuration = in_uTransitionDuration, Curve = in_eFadeCurve });
         return AKRESULT.AK_Success;
     }
 

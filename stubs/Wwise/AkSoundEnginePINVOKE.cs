@@ -9,12 +9,7 @@ public static class AkSoundEnginePINVOKE
     static readonly object s_Lock = new object();
     static readonly HashSet<IntPtr> s_Live = new HashSet<IntPtr>();
     static readonly Dictionary<IntPtr, int> s_TimesFreed = new Dictionary<IntPtr, int>();
-    static int s_Allocations, s_Frees;
 
-    /// <summary>Stand-in only: native objects allocated so far.</summary>
-    public static int Allocations { get { lock (s_Lock) return s_Allocations; } }
-    /// <summary>Stand-in only: delete calls so far (a second delete of one handle counts too, but frees nothing).</summary>
-    public static int Frees { get { lock (s_Lock) return s_Frees; } }
     /// <summary>Stand-in only: whether the handle is allocated and not yet freed.</summary>
     public static bool IsAllocated(IntPtr handle) { lock (s_Lock) return s_Live.Contains(handle); }
     /// <summary>Stand-in only: delete calls on this handle since it was allocated.</summary>
@@ -35,7 +30,6 @@ public static class AkSoundEnginePINVOKE
         {
             s_Live.Add(p);
             s_TimesFreed[p] = 0;   // an address reused after a free is a new handle
-            s_Allocations++;
         }
         return p;
     }
@@ -44,7 +38,6 @@ public static class AkSoundEnginePINVOKE
     {
         lock (s_Lock)
         {
-            s_Frees++;
             int n;
             s_TimesFreed.TryGetValue(p, out n);
             s_TimesFreed[p] = n + 1;

@@ -40,8 +40,6 @@ public abstract class WwiseObjectReference : ScriptableObject
     }
 
     public virtual string DisplayName { get { return ObjectName; } }
-
-    public abstract WwiseObjectType WwiseObjectType { get; }
 }
 
 /// <summary>A value (state, switch) that belongs to a group reference.</summary>
@@ -57,13 +55,13 @@ public abstract class WwiseGroupValueObjectReference : WwiseObjectReference
     }
 }
 
-public class WwiseEventReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.Event; } } }
-public class WwiseBankReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.Soundbank; } } }
-public class WwiseAcousticTextureReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.AcousticTexture; } } }
-public class WwiseAuxBusReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.AuxBus; } } }
-public class WwiseRtpcReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.GameParameter; } } }
-public class WwiseTriggerReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.Trigger; } } }
-public class WwiseStateGroupReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.StateGroup; } } }
-public class WwiseSwitchGroupReference : WwiseObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.SwitchGroup; } } }
-public class WwiseStateReference : WwiseGroupValueObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.State; } } }
-public class WwiseSwitchReference : WwiseGroupValueObjectReference { public override WwiseObjectType WwiseObjectType { get { return global::WwiseObjectType.Switch; } } }
+public class WwiseEventReference : WwiseObjectReference { }
+public class WwiseBankReference : WwiseObjectReference { }
+public class WwiseAcousticTextureReference : WwiseObjectReference { }
+public class WwiseAuxBusReference : WwiseObjectReference { }
+public class WwiseRtpcReference : WwiseObjectReference { }
+public class WwiseTriggerReference : WwiseObjectReference { }
+public class WwiseStateGroupReference : WwiseObjectReference { }
+public class WwiseSwitchGroupReference : WwiseObjectReference { }
+public class WwiseStateReference : WwiseGroupValueObjectReference { }
+public class WwiseSwitchReference : WwiseGroupValueObjectReference { }

@@ -4,7 +4,7 @@ using UnityEngine.Playables;
 
 namespace UnityEngine.Animations
 {
-    public struct AnimationClipPlayable : IPlayable, IEquatable<AnimationClipPlayable>
+    public struct AnimationClipPlayable : IPlayable
     {
         readonly PlayableHandle m_Handle;
         AnimationClipPlayable(PlayableHandle handle) { m_Handle = Playable.Cast<AnimationClipPlayable>(handle); }
@@ -22,10 +22,6 @@ namespace UnityEngine.Animations
 
         public static implicit operator Playable(AnimationClipPlayable playable) { return new Playable(playable.m_Handle); }
         public static explicit operator AnimationClipPlayable(Playable playable) { return new AnimationClipPlayable(playable.GetHandle()); }
-
-        public bool Equals(AnimationClipPlayable other) { return m_Handle.Equals(other.m_Handle); }
-        public override bool Equals(object obj) { return obj is AnimationClipPlayable && Equals((AnimationClipPlayable)obj); }
-        public override int GetHashCode() { return m_Handle.GetHashCode(); }
     }
 
     public struct AnimationMixerPlayable : IPlayable, IEquatable<AnimationMixerPlayable>
@@ -51,7 +47,7 @@ namespace UnityEngine.Animations
         public override int GetHashCode() { return m_Handle.GetHashCode(); }
     }
 
-    public struct AnimationLayerMixerPlayable : IPlayable, IEquatable<AnimationLayerMixerPlayable>
+    public struct AnimationLayerMixerPlayable : IPlayable
     {
         readonly PlayableHandle m_Handle;
         AnimationLayerMixerPlayable(PlayableHandle handle) { m_Handle = Playable.Cast<AnimationLayerMixerPlayable>(handle); }
@@ -71,9 +67,6 @@ namespace UnityEngine.Animations
             Layer(layerIndex).mask = mask;
         }
 
-        /// <summary>Stand-in only: the mask given to a layer (null when none).</summary>
-        public AvatarMask GetLayerMask(uint layerIndex) { return Layer(layerIndex).mask; }
-
         PlayableNode.Port Layer(uint layerIndex)
         {
             PlayableNode n = m_Handle.Node;
@@ -83,13 +76,9 @@ namespace UnityEngine.Animations
 
         public static implicit operator Playable(AnimationLayerMixerPlayable playable) { return new Playable(playable.m_Handle); }
         public static explicit operator AnimationLayerMixerPlayable(Playable playable) { return new AnimationLayerMixerPlayable(playable.GetHandle()); }
-
-        public bool Equals(AnimationLayerMixerPlayable other) { return m_Handle.Equals(other.m_Handle); }
-        public override bool Equals(object obj) { return obj is AnimationLayerMixerPlayable && Equals((AnimationLayerMixerPlayable)obj); }
-        public override int GetHashCode() { return m_Handle.GetHashCode(); }
     }
 
-    public struct AnimatorControllerPlayable : IPlayable, IEquatable<AnimatorControllerPlayable>
+    public struct AnimatorControllerPlayable : IPlayable
     {
         readonly PlayableHandle m_Handle;
         AnimatorControllerPlayable(PlayableHandle handle) { m_Handle = Playable.Cast<AnimatorControllerPlayable>(handle); }
@@ -101,13 +90,6 @@ namespace UnityEngine.Animations
         }
 
         public PlayableHandle GetHandle() { return m_Handle; }
-
-        public static implicit operator Playable(AnimatorControllerPlayable playable) { return new Playable(playable.m_Handle); }
-        public static explicit operator AnimatorControllerPlayable(Playable playable) { return new AnimatorControllerPlayable(playable.GetHandle()); }
-
-        public bool Equals(AnimatorControllerPlayable other) { return m_Handle.Equals(other.m_Handle); }
-        public override bool Equals(object obj) { return obj is AnimatorControllerPlayable && Equals((AnimatorControllerPlayable)obj); }
-        public override int GetHashCode() { return m_Handle.GetHashCode(); }
     }
 
     public struct AnimationPlayableOutput : IPlayableOutput
@@ -123,6 +105,5 @@ namespace UnityEngine.Animations
         }
 
         public PlayableOutputHandle GetHandle() { return m_Handle; }
-        public Animator GetTarget() { return m_Handle.Output.target as Animator; }
     }
 }

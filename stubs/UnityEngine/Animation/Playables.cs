@@ -92,7 +92,6 @@ namespace UnityEngine.Playables
         internal PlayableNode m_Node;
         internal PlayableHandle(PlayableNode node) { m_Node = node; }
 
-        public static PlayableHandle Null { get { return default(PlayableHandle); } }
         public bool Equals(PlayableHandle other) { return ReferenceEquals(m_Node, other.m_Node); }
         public override bool Equals(object obj) { return obj is PlayableHandle && Equals((PlayableHandle)obj); }
         public override int GetHashCode() { return m_Node == null ? 0 : m_Node.GetHashCode(); }
@@ -179,13 +178,6 @@ namespace UnityEngine.Playables
 
         public static PlayableGraph Create() { return Create(null); }
         public static PlayableGraph Create(string name) { return new PlayableGraph(new GraphData { name = name }); }
-
-        public bool IsValid() { return m_Data != null && !m_Data.destroyed; }
-        public bool IsPlaying() { return IsValid() && m_Data.playing; }
-        public string GetEditorName() { return m_Data != null ? m_Data.name : null; }
-        public DirectorUpdateMode GetTimeUpdateMode() { return Data.updateMode; }
-        public int GetOutputCount() { return Data.outputs.Count; }
-        public int GetPlayableCount() { return Data.nodes.FindAll(n => !n.destroyed).Count; }
 
         public void SetTimeUpdateMode(DirectorUpdateMode value) { Data.updateMode = value; }
 
@@ -282,9 +274,7 @@ namespace UnityEngine.Playables
         public static void SetTime<U>(this U playable, double value) where U : struct, IPlayable { playable.GetHandle().Node.SetTime(value); }
         public static bool GetPropagateSetTime<U>(this U playable) where U : struct, IPlayable { return playable.GetHandle().Node.propagateSetTime; }
         public static void SetPropagateSetTime<U>(this U playable, bool value) where U : struct, IPlayable { playable.GetHandle().Node.propagateSetTime = value; }
-        public static double GetDuration<U>(this U playable) where U : struct, IPlayable { return playable.GetHandle().Node.duration; }
         public static void SetDuration<U>(this U playable, double value) where U : struct, IPlayable { playable.GetHandle().Node.duration = value; }
-        public static double GetDelay<U>(this U playable) where U : struct, IPlayable { return playable.GetHandle().Node.delay; }
 
         /// <summary>The node stays at its time for this long (of evaluated time) before it advances.</summary>
         public static void SetDelay<U>(this U playable, double delay) where U : struct, IPlayable
@@ -294,9 +284,7 @@ namespace UnityEngine.Playables
             n.waited = 0;
         }
 
-        public static PlayState GetPlayState<U>(this U playable) where U : struct, IPlayable { return playable.GetHandle().Node.state; }
         public static void Play<U>(this U playable) where U : struct, IPlayable { playable.GetHandle().Node.state = PlayState.Playing; }
-        public static void Pause<U>(this U playable) where U : struct, IPlayable { playable.GetHandle().Node.state = PlayState.Paused; }
     }
 
     public static class PlayableOutputExtensions

@@ -41,8 +41,6 @@ namespace UnityEngine
             s_Components.RemoveAll(c => c.m_Destroyed);
         }
 
-        public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
-
         /// <summary>Destroys every object and clears scenes (a fresh empty active scene), scene callbacks and builders, coroutines, Time, Input, Screen, Cursor, the quit flag and the Resources cache.</summary>
         public static void Reset()
         {

@@ -54,7 +54,6 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> m_Calls = new List<Delegate>();
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-        public void RemoveAllListeners() { m_Calls.Clear(); }
         internal void InvokePersistent(params object[] args) { foreach (PersistentCall c in m_PersistentCalls.ToArray()) c.Invoke(args); }
     }
 
@@ -62,7 +61,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
         public void Invoke() { InvokePersistent(); foreach (Delegate d in m_Calls.ToArray()) ((UnityAction)d)(); }
     }
 
@@ -70,7 +68,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
         public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (Delegate d in m_Calls.ToArray()) ((UnityAction<T0>)d)(arg0); }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool m_IsTemplate;     // a prefab asset loaded from Resources: no lifecycle, in no scene
         internal int m_SceneHandle;     // the scene of a root object
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -50,7 +49,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) { return tag == t; }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy
         {
@@ -100,8 +98,7 @@ namespace UnityEngine
             }
             if (!m_IsTemplate)
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (Type rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+                    if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c = Component.Create(type, this);
             m_Components.Add(c);
             if (!m_IsTemplate)
@@ -130,11 +127,9 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { return m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentInChildren(typeof(T), includeInactive) is T t ? t : default(T); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (GameObject g in Walk(includeInactive)) { Component c = g.GetComponent(type); if (c != null) return c; }
@@ -142,19 +137,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Walk(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Walk(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray(); }
-
-        public T GetComponentInParent<T>() { return GetComponentInParent(typeof(T)) is T t ? t : default(T); }
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform p = m_Transform; p != null; p = p.m_Parent)
-            {
-                if (!p.m_GameObject.activeInHierarchy) continue;
-                Component c = p.m_GameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
 
         /// <summary>This object and its descendants, depth first; inactive subtrees are skipped unless asked for.</summary>
         internal List<GameObject> Walk(bool includeInactive)

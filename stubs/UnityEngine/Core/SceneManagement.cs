@@ -16,11 +16,9 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { m_Handle = handle; }
         internal SceneManager.SceneData Data { get { return SceneManager.Get(m_Handle); } }
 
-        public int handle { get { return m_Handle; } }
         public string name { get { return Data?.name; } }
         public string path { get { return Data?.path; } }
         public bool isLoaded { get { return Data != null && Data.isLoaded; } }
-        public bool IsValid() { return Data != null; }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -28,8 +26,6 @@ namespace UnityEngine.SceneManagement
             return EngineLoop.s_GameObjects.Where(g => !g.m_Destroyed && g.m_Transform.m_Parent == null && g.m_SceneHandle == h).ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
         public bool Equals(Scene other) { return m_Handle == other.m_Handle; }
         public override bool Equals(object o) { return o is Scene s && s.m_Handle == m_Handle; }
         public override int GetHashCode() { return m_Handle; }
@@ -90,7 +86,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Unload(s_Loaded.FirstOrDefault(s => Matches(s, sceneName))); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return Unload(scene.isLoaded ? scene.Data : null); }
 
         static AsyncOperation Unload(SceneData d)
         {

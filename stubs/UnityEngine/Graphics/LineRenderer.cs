@@ -27,12 +27,6 @@ namespace UnityEngine
             m_Positions = a;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.GetPosition index out of bounds!"); return Vector3.zero; }
-            return m_Positions[index];
-        }
-
         /// <summary>Sets the first positionCount entries (the count does not change).</summary>
         public void SetPositions(Vector3[] positions)
         {

@@ -35,29 +35,18 @@ namespace UnityEngine
 
         public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-
-        public bool HasProperty(string name) { return m_Props.ContainsKey(Shader.PropertyToID(name)); }
-        public bool HasProperty(int nameID) { return m_Props.ContainsKey(nameID); }
 
         public void SetFloat(string name, float value) { m_Props[Shader.PropertyToID(name)] = value; }
         public void SetFloat(int nameID, float value) { m_Props[nameID] = value; }
         public void SetInt(string name, int value) { m_Props[Shader.PropertyToID(name)] = (float)value; }
-        public void SetInt(int nameID, int value) { m_Props[nameID] = (float)value; }
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { m_Props[nameID] = new Vector4(value.r, value.g, value.b, value.a); }
-        public void SetVector(string name, Vector4 value) { m_Props[Shader.PropertyToID(name)] = value; }
-        public void SetVector(int nameID, Vector4 value) { m_Props[nameID] = value; }
         public void SetTexture(string name, Texture value) { m_Props[Shader.PropertyToID(name)] = value; }
-        public void SetTexture(int nameID, Texture value) { m_Props[nameID] = value; }
 
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public float GetFloat(int nameID) { object v; return m_Props.TryGetValue(nameID, out v) && v is float ? (float)v : 0f; }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
         public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
         public Color GetColor(int nameID) { var v = GetVector(nameID); return new Color(v.x, v.y, v.z, v.w); }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
         public Vector4 GetVector(int nameID) { object v; return m_Props.TryGetValue(nameID, out v) && v is Vector4 ? (Vector4)v : new Vector4(0f, 0f, 0f, 0f); }
         public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
         public Texture GetTexture(int nameID) { object v; return m_Props.TryGetValue(nameID, out v) ? v as Texture : null; }
@@ -67,13 +56,7 @@ namespace UnityEngine
     {
         readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 
-        public bool isEmpty { get { return m_Floats.Count == 0; } }
-
         public void SetFloat(int nameID, float value) { m_Floats[nameID] = value; }
-        public void SetFloat(string name, float value) { m_Floats[Shader.PropertyToID(name)] = value; }
-        public float GetFloat(int nameID) { float v; return m_Floats.TryGetValue(nameID, out v) ? v : 0f; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public void Clear() { m_Floats.Clear(); }
 
         internal void CopyFrom(MaterialPropertyBlock other)
         {

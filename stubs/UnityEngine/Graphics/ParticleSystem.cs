@@ -16,8 +16,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system) { m_System = system; }
 
             public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
-            public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
         }
 
         internal bool m_PlayOnAwake = true;
@@ -35,7 +33,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { return m_State == State.Playing; } }
         public bool isPaused { get { return m_State == State.Paused; } }
-        public bool isStopped { get { return m_State == State.Stopped; } }
 
         /// <summary>Playback position in seconds: wraps at duration when looping, else holds there.</summary>
         public float time

@@ -21,7 +21,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         static readonly List<RenderTexture> s_FreeTemporaries = new List<RenderTexture>();
-        bool m_Created;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
@@ -36,11 +35,10 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public bool useMipMap { get; set; }
 
-        public bool Create() { m_Created = true; return true; }
-        public bool IsCreated() { return m_Created; }
+        public bool Create() { return true; }
 
         /// <summary>Frees the contents: pixels are gone until something writes them again.</summary>
-        public void Release() { m_Created = false; m_Pixels = null; }
+        public void Release() { m_Pixels = null; }
 
         /// <summary>Reuses a released temporary of the same size, depth and format (old contents and all), else makes a new one.</summary>
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)

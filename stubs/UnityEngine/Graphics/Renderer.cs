@@ -58,11 +58,6 @@ namespace UnityEngine
             m_Block.CopyFrom(properties);
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.CopyFrom(m_Block);
-        }
-
         /// <summary>Mesh-space bounds; false when there is nothing to bound.</summary>
         internal virtual bool TryGetLocalBounds(out Bounds b)
         {

@@ -7,7 +7,7 @@ namespace UnityEngine.Rendering
     public enum CameraEvent { AfterLighting = 7, AfterForwardOpaque = 11 }
     public enum BuiltinRenderTextureType { None = 0, PrepassLight = 8 }
 
-    public struct RenderTargetIdentifier : System.IEquatable<RenderTargetIdentifier>
+    public struct RenderTargetIdentifier
     {
         readonly BuiltinRenderTextureType m_Type;
         readonly int m_NameID;
@@ -17,11 +17,6 @@ namespace UnityEngine.Rendering
 
         public static implicit operator RenderTargetIdentifier(BuiltinRenderTextureType type) { return new RenderTargetIdentifier(type); }
         public static implicit operator RenderTargetIdentifier(int nameID) { return new RenderTargetIdentifier(nameID); }
-
-        public bool Equals(RenderTargetIdentifier other) { return m_Type == other.m_Type && m_NameID == other.m_NameID; }
-        public override bool Equals(object obj) { return obj is RenderTargetIdentifier && Equals((RenderTargetIdentifier)obj); }
-        public override int GetHashCode() { return ((int)m_Type * 397) ^ m_NameID; }
-        public override string ToString() { return m_NameID >= 0 ? "NameID " + m_NameID : m_Type.ToString(); }
     }
 
     public class CommandBuffer

@@ -47,7 +47,6 @@ namespace UnityEngine
 
         public static float GetGlobalFloat(string name) { return GetGlobalFloat(PropertyToID(name)); }
         public static float GetGlobalFloat(int nameID) { object v; return s_Globals.TryGetValue(nameID, out v) && v is float ? (float)v : 0f; }
-        public static int GetGlobalInt(string name) { return (int)GetGlobalFloat(name); }
         public static Vector4 GetGlobalVector(string name) { return GetGlobalVector(PropertyToID(name)); }
         public static Vector4 GetGlobalVector(int nameID) { object v; return s_Globals.TryGetValue(nameID, out v) && v is Vector4 ? (Vector4)v : new Vector4(0f, 0f, 0f, 0f); }
         public static Color GetGlobalColor(string name) { var v = GetGlobalVector(name); return new Color(v.x, v.y, v.z, v.w); }

@@ -19,11 +19,6 @@ namespace UnityEngine
             m_Time = time; m_Value = value; m_InTangent = 0f; m_OutTangent = 0f; m_HasTangents = false;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; m_HasTangents = true;
-        }
-
         public float time { get => m_Time; set => m_Time = value; }
         public float value { get => m_Value; set => m_Value = value; }
         public float inTangent { get => m_InTangent; set { m_InTangent = value; m_HasTangents = true; } }
@@ -31,10 +26,6 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: whether tangents were given (otherwise the curve runs straight to the neighbour key).</summary>
         internal bool hasTangents => m_HasTangents;
-
-        // Newtonsoft.Json: leave the tangents out of the JSON when none were given.
-        public bool ShouldSerializeinTangent() => m_HasTangents;
-        public bool ShouldSerializeoutTangent() => m_HasTangents;
     }
 
     [Serializable]

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     [Serializable, JsonObject(MemberSerialization.Fields)]
-    public struct Bounds : IEquatable<Bounds>
+    public struct Bounds
     {
         public Vector3 center;
         public Vector3 extents;
@@ -17,24 +17,14 @@ namespace UnityEngine
         public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
 
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
-        public void Expand(float amount) { extents += new Vector3(amount, amount, amount) * 0.5f; }
         public void Expand(Vector3 amount) { extents += amount * 0.5f; }
         public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 
         public bool Contains(Vector3 p)
         {
             Vector3 lo = min, hi = max;
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
-
-        public bool Intersects(Bounds b)
-        {
-            Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 
         /// <summary>Slab test; distance is 0 when the ray starts inside.</summary>
         public bool IntersectRay(Ray ray, out float distance)
@@ -59,13 +49,5 @@ namespace UnityEngine
             distance = Math.Max(tmin, 0f);
             return true;
         }
-
-        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-
-        public bool Equals(Bounds o) => center.Equals(o.center) && extents.Equals(o.extents);
-        public override bool Equals(object o) => o is Bounds b && Equals(b);
-        public override int GetHashCode() => center.GetHashCode() ^ (extents.GetHashCode() << 2);
-        public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 }

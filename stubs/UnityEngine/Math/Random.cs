@@ -14,8 +14,6 @@ namespace UnityEngine
             s_Rng = new System.Random(seed);
         }
 
-        public static int seed { get => s_Seed; set => InitState(value); }
-
         /// <summary>A number in [0, 1], both ends included.</summary>
         public static float value => s_Rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);
 
@@ -28,25 +26,5 @@ namespace UnityEngine
             if (min == max) return min;
             return min < max ? s_Rng.Next(min, max) : s_Rng.Next(max + 1, min + 1);
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), angle = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
     }
 }
