@@ -638,7 +638,7 @@ public partial class Actor : GridObject
                     m_InterruptReturn = m_PushDestination;
                     m_NextMoveStep = m_PushDestination;
                 }
-                else if (m_ReactionAnimData.m_ReactionType == ReactionType.JudoThrow)
+                else if (m_ReactionAnimData.m_ReactionType == ReactionType.JudoThrow && m_ReactionClipSet != null)
                 {
                     ReplayMove.AddReplayMove(GetName(), DataLoader.m_AnimationData.GetClipByName(m_ReactionClipSet.m_Execute, m_RigType).length, transform.position, m_DestRotation, false, "- takedown rot");
                 }
@@ -738,7 +738,8 @@ public partial class Actor : GridObject
                 if (execution_normalized_last_frame < 1f && execution_normalized >= 1f)
                 {
                     m_LoopSustain = false;
-                    m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
+                    if (m_ReactionClipSet != null)
+                        m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
                 }
             }
             else if (m_ReactionAnimData.m_ReactionType == ReactionType.JudoThrow)
@@ -779,7 +780,8 @@ public partial class Actor : GridObject
                 if (time_until_finished <= m_RecoverClipDuration && (time_until_finished + delta_time > m_RecoverClipDuration))
                 {
                     m_LoopSustain = false;
-                    m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
+                    if (m_ReactionClipSet != null)
+                        m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
                 }
             }
             else if (m_ReactionAnimData.m_ReactionType == ReactionType.ThrowWeapon)
@@ -795,7 +797,8 @@ public partial class Actor : GridObject
                 if (time_until_finished <= m_RecoverClipDuration && (time_until_finished + delta_time > m_RecoverClipDuration))
                 {
                     m_LoopSustain = false;
-                    m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
+                    if (m_ReactionClipSet != null)
+                        m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
                 }
             }
 
