@@ -416,7 +416,7 @@ public partial class Actor : GridObject
         for (int i = 0; i < steps; i++)
         {
             rotation_coords = HexHelper.Rotate(rotation_coords, GetLocation(), true);
-            if (!hex_grid.GetHexObject(rotation_coords).GetHex().CanMoveInto() || TimelineHandler.Instance.GetActorAtLocation(rotation_coords) != null)
+            if (hex_grid.GetHexObject(rotation_coords) == null || !hex_grid.GetHexObject(rotation_coords).GetHex().CanMoveInto() || TimelineHandler.Instance.GetActorAtLocation(rotation_coords) != null)
             {
                 break;
             }
@@ -428,7 +428,7 @@ public partial class Actor : GridObject
         for (int i = 0; i < steps; i++)
         {
             rotation_coords = HexHelper.Rotate(rotation_coords, GetLocation(), false);
-            if (!hex_grid.GetHexObject(rotation_coords).GetHex().CanMoveInto() || TimelineHandler.Instance.GetActorAtLocation(rotation_coords) != null)
+            if (hex_grid.GetHexObject(rotation_coords) == null || !hex_grid.GetHexObject(rotation_coords).GetHex().CanMoveInto() || TimelineHandler.Instance.GetActorAtLocation(rotation_coords) != null)
             {
                 break;
             }
