@@ -856,12 +856,12 @@ public partial class Actor : GridObject
     }
 
     /// <summary>
-    /// True when every requested bit is set, or when the current flags are a subset of the
+    /// True when every requested bit is set, or when the current flags are a non-empty subset of the
     /// requested ones. For example, checking 0b011 with flags 0b001 returns true.
     /// </summary>
     public bool StateCheck(int check_state)
     {
-        return ((check_state & m_StateFlags) == check_state || (check_state & m_StateFlags) == m_StateFlags);
+        return ((check_state & m_StateFlags) == check_state || (m_StateFlags != 0 && (check_state & m_StateFlags) == m_StateFlags));
     }
 
     /// <summary>
