@@ -265,9 +265,12 @@ public partial class Actor : GridObject
                     if (replay_gun_aim_track.m_SnapAim)
                     {
                         m_ActorPlayable.SnapAimBlend();
-                        // Snapping jumps the aim blend to its target, and the extra 0.1 s tick
-                        // lets the pose show it this frame instead of easing in.
-                        m_ActorPlayable.UpdateTime(0.1f);
+                        // Snapping jumps the aim blend to its target, and the extra 0.1 s tick on
+                        // the marker's first step lets the pose show it this frame instead of easing in.
+                        if (replay_marker.m_Progress - delta_time <= 0.0f)
+                        {
+                            m_ActorPlayable.UpdateTime(0.1f);
+                        }
                     }
                 }
             }
@@ -490,11 +493,12 @@ public partial class Actor : GridObject
             }
             else
             {
-                // The recover clip is used for every other reaction type. The log only reports a
-                // missing clip set; the next line still dereferences it.
+                // The recover clip is used for every other reaction type. A missing clip set is
+                // logged and no clip is queued.
                 if (m_ReactionClipSet == null)
                     Debug.Log(name + " null reation clipset");
-                m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
+                else
+                    m_ActorPlayable.UpdateWithSingleClip(m_ReactionClipSet.m_Recover, 0);
 
             }
         }
