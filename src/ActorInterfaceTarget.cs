@@ -220,7 +220,7 @@ public class ActorInterfaceTarget : MonoBehaviour, IPointerEnterHandler, IPointe
             }
             foreach (Image rank_image in m_RankImages)
             {
-                rank_image.enabled = !isOffscreen;
+                rank_image.enabled = !isOffscreen && !m_Stun;
             }
         }
 
