@@ -270,8 +270,8 @@ public class AttackAnimData : ScriptableObject
     }
 
     /// <summary>
-    /// Here the nearest search also runs in exact mode, so exact mode can still return a near clip
-    /// instead of null.
+    /// Here the nearest search runs only in best-match mode, so exact mode returns null when no
+    /// authored angle matches.
     /// </summary>
     AttackClipSet GetClipByAngleToTarget(List<AttackClipSet> clip_list, float input_angle, bool exact)
     {
@@ -291,7 +291,7 @@ public class AttackAnimData : ScriptableObject
             }
 
             float dist = Mathf.Abs(input_angle - clip_list[i].m_AngleToTarget);
-            if (dist < best_min_distance       // is closer
+            if (!exact && dist < best_min_distance       // is closer
                 && Mathf.Abs(clip_list[i].m_AngleToTarget) <= Mathf.Abs(input_angle)    // is closer to zero
                 )
             {
@@ -307,8 +307,8 @@ public class AttackAnimData : ScriptableObject
     }
 
     /// <summary>
-    /// No toward-zero restriction: the absolutely nearest angle wins, and the nearest search also
-    /// runs in exact mode.
+    /// No toward-zero restriction: the absolutely nearest angle wins, and the nearest search is
+    /// skipped in exact mode.
     /// </summary>
     AttackClipSet GetClipByJudoThrowEndAngle(List<AttackClipSet> clip_list, float input_angle, bool exact)
     {
@@ -322,7 +322,7 @@ public class AttackAnimData : ScriptableObject
             }
 
             float dist = Mathf.Abs(input_angle - clip_list[i].m_JudoThrowEndAngle);
-            if (dist < best_min_distance)
+            if (!exact && dist < best_min_distance)
             {
                 best_index = i;
                 best_min_distance = dist;
