@@ -184,7 +184,7 @@ public class BezierSpline : MonoBehaviour
 
     public Vector3 GetPoint(int anchor, float t)
     {
-        if(anchor == LastIndex)
+        if(anchor == LastAnchor)
         {
             Debug.LogWarning("Cannot send last anchor!");
             return Vector3.zero;
@@ -244,7 +244,7 @@ public class BezierSpline : MonoBehaviour
         //find where the curve starts
         float startT = GetTofAnchor(curveIndex);         
 
-        float t = startT + (curveT / AnchorCount);
+        float t = startT + (curveT / CurveCount);
         return t;
     }
 
@@ -390,12 +390,11 @@ public class BezierSpline : MonoBehaviour
         if (loop)
         {
             // Keeps the modes at the joined ends of a loop equal by copying the new mode to the
-            // first entry and the last two entries.
-            if(modeIndex == 0 || modeIndex == modes.Count -1 || modeIndex == modes.Count - 2)
+            // first entry and the last entry.
+            if(modeIndex == 0 || modeIndex == modes.Count -1)
             {
                 modes[0] = mode;
                 modes[modes.Count - 1] = mode;
-                modes[modes.Count - 2] = mode;
             }
         }
 
@@ -491,7 +490,7 @@ public class BezierSpline : MonoBehaviour
             points[points.Count - 1] = points[0];
             modes[modes.Count - 1] = modes[0];
             EnforceMode(0);
-            SetAnchor(AnchorCount - 2, GetPoint(AnchorCount - 2, .2f));
+            SetAnchor(AnchorCount - 2, transform.InverseTransformPoint(GetPoint(AnchorCount - 2, .2f)));
         }
     }
 
@@ -517,6 +516,7 @@ public class BezierSpline : MonoBehaviour
             points.RemoveAt(anchorPoint      );
             points.RemoveAt(anchorPoint      );
             points.RemoveAt(anchorPoint      );
+            modes.RemoveAt(0);
             if(loop)
             {
                 // In a loop, the closing curve is removed as well and rebuilt with AddCurve, then
@@ -524,6 +524,7 @@ public class BezierSpline : MonoBehaviour
                 points.RemoveAt(LastIndex      );
                 points.RemoveAt(LastIndex      );
                 points.RemoveAt(LastIndex      );
+                modes.RemoveAt(modes.Count - 1);
                 AddCurve();
                 EnforceLoop();
             }
@@ -534,11 +535,13 @@ public class BezierSpline : MonoBehaviour
             points.RemoveAt(LastIndex  );
             points.RemoveAt(LastIndex  );
             points.RemoveAt(LastIndex  );
+            modes.RemoveAt(modes.Count - 1);
             if (loop)
             {
                 points.RemoveAt(0      );
                 points.RemoveAt(0      );
                 points.RemoveAt(0      );
+                modes.RemoveAt(0);
                 AddCurve();
                 EnforceLoop();
             }
@@ -551,6 +554,7 @@ public class BezierSpline : MonoBehaviour
             points.RemoveAt(anchorPoint - 1);
             points.RemoveAt(anchorPoint - 1);
             points.RemoveAt(anchorPoint - 1);
+            modes.RemoveAt(anchorPoint / 3);
         }
     }
 
@@ -674,7 +678,7 @@ public class BezierSpline : MonoBehaviour
         {
             float _dis = Vector3.Distance(GetPoint(i / Resolution, Space.World), GetPoint((i + 1) / Resolution, Space.World));
             _currentLength += _dis;
-            lengthSums[i] = _currentLength;
+            lengthSums[i + 1] = _currentLength;
         }
     }
 
@@ -752,7 +756,7 @@ public class BezierSpline : MonoBehaviour
         // In a loop, the last anchor coincides with the first, so it is not placed separately.
         int shapes = Loop ? AnchorCount - 1 : AnchorCount;
         float w = radius / (shapes / (2f));
-        w = (1f) * (Mathf.Tan(Mathf.PI / (2 * (shapes - 1)))) * (radius);
+        w = (4f / 3f) * (Mathf.Tan(Mathf.PI / (2 * shapes))) * (radius);
 
         for (int i = 0; i < shapes; i++)
         {
