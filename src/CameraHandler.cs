@@ -10,7 +10,7 @@ public class CameraHandler : MonoBehaviour
         {
             if (instance == null)
             {
-                instance = new CameraHandler();
+                instance = FindObjectOfType<CameraHandler>();
             }
             return instance;
         }
