@@ -24,9 +24,6 @@ public class CameraPanner : MonoBehaviour
 
     void Update()
     {
-        // Reset the perspective editor shift position just to be safe
-        m_PerspectiveEditor.positionShift = GetCameraShiftPosition();
-
         // Lerp the perspective shift position
         m_PerspectiveEditor.positionShift = LerpPositionShift();
     }
