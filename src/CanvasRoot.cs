@@ -34,7 +34,7 @@ public class CanvasRoot : MonoBehaviour
         {
             if (instance == null)
             {
-                instance = new CanvasRoot();
+                instance = FindObjectOfType<CanvasRoot>();
             }
             return instance;
         }
