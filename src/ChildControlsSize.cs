@@ -54,7 +54,7 @@ public class ChildControlsSize : LayoutGroup
 	private void SetLayoutAlongAxis(int axis)
 	{
 		float preferredSize = LayoutUtility.GetPreferredSize(controllingChild, axis);
-		float startOffset = GetStartOffset(axis, 0f);
+		float startOffset = GetStartOffset(axis, preferredSize);
 		for (int i = 0; i < base.rectChildren.Count; i++)
 		{
 			RectTransform rect = base.rectChildren[i];
