@@ -420,8 +420,12 @@ public class CompActor : Actor
                 // sideways around the player instead of closing in.
                 int test_range = distance_to_player;
                 List<Hex> movables = grid.GetMovableHexList (grid.GetCellsAtRange (pa.GetLocation(), test_range));
-                HexCoordinates dest = GetSafeRandomCellFromList (movables);
-                List<Hex> path = grid.GetPath (GetLocation(), dest, false, true, null, test_range);
+                List<Hex> path = null;
+                if (movables.Count > 1 || (movables.Count == 1 && !movables[0].GetCoords().Equals (GetLocation())))
+                {
+                    HexCoordinates dest = GetSafeRandomCellFromList (movables);
+                    path = grid.GetPath (GetLocation(), dest, false, true, null, test_range);
+                }
                 if (path != null)
                 {
                     UnityEngine.Debug.Log (GetName() + " doing a forced move after spawning");
@@ -1126,12 +1130,10 @@ public class CompActor : Actor
                         else if (m_Weapon.m_Ammunition == 0)
                         {
                             weight += 100;
-                            continue;
                         }
                         else if (m_Weapon.m_Ammunition <= 2)
                         {
                             weight += 40;
-                            continue;
                         }
                         else
                         {
@@ -1516,7 +1518,7 @@ public class CompActor : Actor
         List<Hex> path = GridRenderer.Instance.GetHexGrid().GetPath (GetLocation(), m_MoveDestination, false, true, null, -1);
         // Long patrol routes are cut to 3 to 5 entries, so patrols advance in short legs and
         // re-plan each time.
-        if (path.Count > 6)
+        if (path != null && path.Count > 6)
         {
             int num_to_remove = UnityEngine.Random.Range(3, 6);
             path.RemoveRange (num_to_remove, path.Count - num_to_remove);
