@@ -69,9 +69,10 @@ public class FogOfWar : MonoBehaviour
 
         Active = true;
 
-        if (grid == null || size != grid.GetSize())
+        HexGrid currentGrid = GridRenderer.Instance.GetHexGrid();
+        if (grid != currentGrid || size != currentGrid.GetSize())
         {
-            grid = GridRenderer.Instance.GetHexGrid();
+            grid = currentGrid;
             size = grid.GetSize();
             CreateState();
         }
