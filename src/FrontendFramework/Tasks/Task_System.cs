@@ -694,7 +694,7 @@ namespace FrontendFramework.Tasks
         private readonly float targetAlpha;
         private readonly Graphic targetUIElement;
         private readonly CanvasGroup targetCanvasGroup;
-        private readonly float fromAlpha;
+        private float fromAlpha;
         private readonly bool operatingOnGraphic;
 
         public UIAlphaFadeTask(float targetAlpha, Graphic targetUIElement, float targetTime) : base(targetTime)
@@ -708,8 +708,8 @@ namespace FrontendFramework.Tasks
         {
             operatingOnGraphic = false;
             this.targetAlpha = targetAlpha;
-            // The starting alpha is read when the task is built, not when it starts, so earlier
-            // fades in the same flow are not seen.
+            // The starting alpha is read again when the task starts, so earlier fades in the
+            // same flow are seen.
             fromAlpha = targetCanvasGroup.alpha;
             this.targetCanvasGroup = targetCanvasGroup;
         }
@@ -723,6 +723,10 @@ namespace FrontendFramework.Tasks
                 // we're going to use cross-fade alpha from the UI library. it can lerp over time. look smart.
 
                 targetUIElement.CrossFadeAlpha(targetAlpha, targetTime, ignoreTimeScale: false);
+            }
+            else
+            {
+                fromAlpha = targetCanvasGroup.alpha;
             }
         }
 
