@@ -68,12 +68,12 @@ public class GalleryUIScreen : BaseMainMenuUIScreen
         this.image.CrossFadeAlpha(0f, 0.3f, true);
         // Waits slightly longer than the 0.3 s fade, so the sprite is swapped only once the image
         // is fully hidden.
-        yield return new WaitForSeconds(0.31f);
+        yield return new WaitForSecondsRealtime(0.31f);
 
         this.image.sprite = this.images[this.index];
 
         this.image.CrossFadeAlpha(1f, 0.3f, true);
-        yield return new WaitForSeconds(0.3f);
+        yield return new WaitForSecondsRealtime(0.3f);
 
         this.interactable = true;
     }
