@@ -16,7 +16,7 @@ public class GameHandler : MonoBehaviour
     public static GameHandler Instance {
         get {
             if (instance == null)
-                instance = new GameHandler();
+                instance = new GameObject("GameHandler").AddComponent<GameHandler>();
             return instance;
         }
     }
