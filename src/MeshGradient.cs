@@ -49,7 +49,7 @@ public class MeshGradient : MonoBehaviour {
     target = go;
 
     referenceMesh = meshFilter.sharedMesh;
-    targetMesh = _meshOption == MeshOption.SharedMesh ? meshFilter.sharedMesh : meshFilter.mesh;
+    targetMesh = _meshOption == MeshOption.Instance ? meshFilter.mesh : meshFilter.sharedMesh;
     switch(_meshOption) {
       case MeshOption.SharedMesh:
         targetMesh = meshFilter.sharedMesh;
