@@ -23,6 +23,8 @@ public class PlayableTest : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        if (m_PlayableGraph.IsValid())
+            return;
         Debug.Log(m_Clip1.hasMotionCurves);
         Debug.Log(m_Clip1.hasMotionFloatCurves);
         Debug.Log(m_Clip1.hasRootCurves);
@@ -55,9 +57,14 @@ public class PlayableTest : MonoBehaviour
     }
 
     /// <summary>
-    /// The graph is destroyed on disable, and Start runs only once, so re-enabling leaves Update
-    /// using a destroyed graph.
+    /// The graph is destroyed on disable and built again on enable.
     /// </summary>
+    private void OnEnable()
+    {
+        if (!m_PlayableGraph.IsValid())
+            Start();
+    }
+
     private void OnDisable()
     {
         m_PlayableGraph.Destroy();

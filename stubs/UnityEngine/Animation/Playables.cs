@@ -181,6 +181,8 @@ namespace UnityEngine.Playables
 
         public void SetTimeUpdateMode(DirectorUpdateMode value) { Data.updateMode = value; }
 
+        public bool IsValid() { return m_Data != null && !m_Data.destroyed; }
+
         /// <summary>Only marks the graph playing: times move when Evaluate(deltaTime) is called.</summary>
         public void Play() { Data.playing = true; }
 
