@@ -217,8 +217,6 @@ public class ReplayCamera
 
     public void ExecuteReplay(double delta_time)
     {
-        double last_time = m_Time;
-
         m_Time += delta_time;
 
         //check if it's time to move on to the next marker
@@ -226,9 +224,9 @@ public class ReplayCamera
 
         if (new_index < m_ListCameraMarkers.Count)
         {
-            // Switches only when this step crosses the next start time, and at most one marker per
+            // Switches once time reaches the next start time, and at most one marker per
             // call, so a large delta skips no marker but lags behind.
-            if (last_time < m_ListCameraMarkers[new_index].m_StartTime && m_Time >= m_ListCameraMarkers[new_index].m_StartTime)
+            if (m_Time >= m_ListCameraMarkers[new_index].m_StartTime)
             {
                 m_CameraIndex = new_index;
 
@@ -250,6 +248,11 @@ public class ReplayCamera
 
         ActorTargetingMode target_mode = ActorTargetingMode.Both;
         PresetCamera new_camera = GetPresetCamera(index_marker.m_Location, index_marker.m_TargetLoc, (index_marker.AttackCutFallbackActive && index_marker.AttackCutFallbackCam), out target_mode);
+
+        if (new_camera == null)
+        {
+            return;
+        }
 
         ReplayHandler.ActorMarkerContainer actor = null;
         ReplayHandler.ActorMarkerContainer target = null;
