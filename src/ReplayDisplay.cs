@@ -15,7 +15,7 @@ public class ReplayDisplay : MonoBehaviour
     public static ReplayDisplay Instance {
         get {
             if (instance == null) {
-                instance = new ReplayDisplay();
+                instance = FindObjectOfType<ReplayDisplay>();
             }
             return instance;
         }
