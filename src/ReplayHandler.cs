@@ -475,7 +475,7 @@ public class ReplayHandler : MonoBehaviour
             {
                 if ( marker.m_Actor.ReplayDead && marker.DeathTimer > 5.0f )
                 {
-                    if (marker.m_Actor.transform.position.x > -10000f)
+                    if (marker.m_Actor.transform.position.x <= -10000f)
                     {
                         continue;
                     }
