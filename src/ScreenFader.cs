@@ -21,7 +21,7 @@ public class ScreenFader : MonoBehaviour
         {
             if (instance == null)
             {
-                instance = new ScreenFader();
+                instance = FindObjectOfType<ScreenFader>();
             }
             return instance;
         }
