@@ -6,15 +6,17 @@ public class SquadHandler : MonoBehaviour
 {
     private static SquadHandler instance;
     /// <summary>
-    /// Awake assigns the real instance. Creating a MonoBehaviour with new is not supported by
-    /// Unity, so this fallback does not give a working component.
+    /// Awake assigns the real instance. If it is read earlier, the scene is searched, and a
+    /// handler is added on a new GameObject when none exists.
     /// </summary>
     public static SquadHandler Instance {
         get
         {
             if (instance == null)
             {
-                instance = new SquadHandler();
+                instance = FindObjectOfType<SquadHandler>();
+                if (instance == null)
+                    instance = new GameObject("SquadHandler").AddComponent<SquadHandler>();
             }
 
             return instance;
