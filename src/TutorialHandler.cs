@@ -25,7 +25,7 @@ public class TutorialHandler : MonoBehaviour
 
             if (instance == null)
             {
-                instance = new TutorialHandler();
+                instance = new GameObject("TutorialHandler").AddComponent<TutorialHandler>();
             }
 
 
