@@ -91,7 +91,7 @@ public class artHandler : MonoBehaviour {
         // Unloads this object's own scene, so steps after this run in the task queue, not in this
         // component.
         Tasks.Add(new UnloadUnitySceneTask(base.gameObject.scene.name));
-        Tasks.Add(new LoadUnitySceneTask(NextArtScene, true, false));
+        Tasks.Add(new LoadUnitySceneTask(sceneName == "next" ? NextArtScene : sceneName, true, false));
 
         Tasks.Add(new ActionTask(() =>
         {
