@@ -14,9 +14,8 @@ public class ActionButtonDisplay : MonoBehaviour, IPointerExitHandler, IPointerE
         {
             if (instance == null)
             {
-                // Creating a MonoBehaviour with new gives an object that is not on any GameObject;
-                // Awake assigns the real instance.
-                instance = new ActionButtonDisplay();
+                // Awake assigns the real instance; before that, the scene's display is looked up.
+                instance = FindObjectOfType<ActionButtonDisplay>();
             }
             return instance;
         }

@@ -17,12 +17,6 @@ public class GridRenderer : MonoBehaviour
 			{
 				instance = FindObjectOfType<GridRenderer>();
 			}
-			if(instance == null)
-			{
-				// A MonoBehaviour made with new is not attached to an object, so its serialized
-				// grid is unset.
-				instance = new GridRenderer();
-			}
 			return instance;
 		}
 	}

@@ -138,7 +138,7 @@ public class PlayerActor : Actor
 			// Awake normally sets the instance. This branch only runs if the getter is used before
 			// then.
 			if (instance == null) {
-				instance = new PlayerActor();
+				instance = FindObjectOfType<PlayerActor>();
 			}
 
 			return instance;

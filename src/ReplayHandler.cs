@@ -78,7 +78,7 @@ public class ReplayHandler : MonoBehaviour
         {
             if ( instance == null )
             {
-                instance = new ReplayHandler();
+                instance = FindObjectOfType<ReplayHandler>();
             }
 
             return instance;
