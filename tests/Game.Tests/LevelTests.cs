@@ -148,6 +148,12 @@ namespace Game.Tests
             Assert.Equal(0.5f, stun.m_Duration);
             Assert.Equal(2, enemy.GetHealth());
             Assert.Equal(5, level.Player.GetHealth());
+
+            // While stunned, the enemy's marker hides its rank pips, and keeps them hidden frame after frame.
+            ActorInterfaceTarget marker = Inspector.Get<ActorInterfaceTarget>(enemy, "m_InterfaceTarget");
+            LevelScene.RunUntil(() => false, 2);
+            Assert.NotEmpty(marker.m_RankImages);
+            Assert.All(marker.m_RankImages, rank_image => Assert.False(rank_image.enabled));
         }
 
         [Fact]

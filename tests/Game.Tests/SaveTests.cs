@@ -125,6 +125,20 @@ namespace Game.Tests
             Assert.Equal("Continental_Lobby_Dusk_PreproductionMileStone", SceneManager.GetActiveScene().name);
         }
 
+        [Fact]
+        public void NewGameFromTheMenuWorksWithNoGameHandlerInTheScene()
+        {
+            // No shipped scene holds a GameHandler: the button reaches it through GameHandler.Instance alone.
+            SaveGame old_save = SaveGameHandler.GetInstance().GetCurrentSave();
+            old_save.m_LevelName = "Old Level";
+
+            Click(NewMenuButton(global::MenuButton.Action.NewGame));
+            Frames(1);
+            Assert.NotSame(old_save, SaveGameHandler.GetInstance().GetCurrentSave());
+            Assert.Null(SaveGameHandler.GetInstance().GetCurrentSave().m_LevelName);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         private const string LevelName = "Save Level";
 
         /// <summary>The playable the actor's animation output plays: the main mixer of previous and current clip.</summary>
