@@ -315,6 +315,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHexThatNoPresetCameraSeesKeepsTheLastCameraAndTheReplayCutsOn()
+        {
+            HexCoordinates far = new HexCoordinates(1, 3);
+            LevelScene level = StartInCampaign(new LevelScene.Options().NoEnemies(), l =>
+            {
+                AddReplayParts(l);
+                AddPresetCamera("Start", 5, Start);
+                AddPresetCamera("Far", 5, far);
+            });
+            // The walk crosses (1, 2), which no preset camera sees.
+            MovePlayer(level, far);
+
+            level.Replay.StartReplay();
+            List<KeyValuePair<HexCoordinates, string>> seen = RunReplay(level);
+
+            Assert.Equal(new[] { Start, new HexCoordinates(1, 2), far }, Changes(seen.Select(s => s.Key)));
+            Assert.Equal(new[] { "Start", "Far" }, Changes(seen.Select(s => s.Value)));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void AMoveCutShortInPlayStopsInTheReplayWhereItStopped()
         {
             LevelScene level = StartInCampaign(new LevelScene.Options().NoEnemies().Enemy(5, 4).Enemy(2, 5), AddReplay);
