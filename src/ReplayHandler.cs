@@ -78,7 +78,7 @@ public class ReplayHandler : MonoBehaviour
         {
             if ( instance == null )
             {
-                instance = new ReplayHandler();
+                instance = FindObjectOfType<ReplayHandler>();
             }
 
             return instance;
@@ -475,7 +475,7 @@ public class ReplayHandler : MonoBehaviour
             {
                 if ( marker.m_Actor.ReplayDead && marker.DeathTimer > 5.0f )
                 {
-                    if (marker.m_Actor.transform.position.x > -10000f)
+                    if (marker.m_Actor.transform.position.x <= -10000f)
                     {
                         continue;
                     }
