@@ -42,7 +42,7 @@ public class LevelExitFloater : MonoBehaviour
         m_Container = container;
         transform.SetParent(m_Container, false);
 
-        // Used below to shrink the vertical clamp range.
+        // A whole-number ratio (1 on a widescreen display), used below to divide the vertical clamp range.
         ratio = Screen.width / Screen.height;
     }
 
