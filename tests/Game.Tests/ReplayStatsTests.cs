@@ -11,7 +11,7 @@ using Act = Actor.SpecificActionType;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 9: replay of a level, challenges, level statistics and tutorials.
+    /// Replay of a level, challenges, level statistics and tutorials.
     /// </summary>
     public class ReplayStatsTests : GameTest
     {
