@@ -575,6 +575,11 @@ namespace Game.Tests
                 Assert.Equal(2f, spline.GetAnchor(anchor).magnitude, 4);
             }
             Assert.InRange(spline.GetPoint(0.125f).magnitude, 1.95f, 2.05f);
+
+            // The default open spline has one curve, which becomes a half circle.
+            BezierSpline open = RenderScene.Spline();
+            open.Circularize(2f);
+            Assert.InRange(open.GetPoint(0.5f).magnitude, 1.95f, 2.05f);
         }
 
         [Theory]
