@@ -468,13 +468,13 @@ public partial class Actor : GridObject
         HexGrid hex_grid = GridRenderer.Instance.GetHexGrid();
         HexCoordinates cumulative_starting_point = GetLocation();
         int connecting_corner_direction = HexHelper.GetFlatCornerFromVector(HexHelper.GetPositionFromCoords(target_dest) - HexHelper.GetPositionFromCoords(GetLocation()));
-        HexCoordinates my_hextest = cumulative_starting_point;
-        melee_reserve.Add(my_hextest);
+        HexCoordinates step_coords = cumulative_starting_point;
+        melee_reserve.Add(step_coords);
 
-        while (!my_hextest.Equals(target_dest))
+        while (!step_coords.Equals(target_dest))
         {
-            my_hextest = hex_grid.GetHex(my_hextest).GetNeighborCoordsAsList()[connecting_corner_direction];
-            melee_reserve.Add(my_hextest);
+            step_coords = hex_grid.GetHex(step_coords).GetNeighborCoordsAsList()[connecting_corner_direction];
+            melee_reserve.Add(step_coords);
         }
         return melee_reserve;
     }
@@ -556,9 +556,9 @@ public partial class Actor : GridObject
     /// </summary>
     protected HexCoordinates GetTargetDestinationOnPush(HexCoordinates attacker_dest, List<HexCoordinates> possible_push_points)
     {
-        Hex target_neighbors = GridRenderer.Instance.GetHexGrid().GetHex(attacker_dest);
-        List<HexCoordinates> neighborlist = target_neighbors.GetNeighborCoordsAsList();
-        int selected_direction = HexHelper.GetFlatCornerFromVector(HexHelper.GetPositionFromCoords(target_neighbors.GetCoords()) - HexHelper.GetPositionFromCoords(GetLocation()));
+        Hex attacker_dest_hex = GridRenderer.Instance.GetHexGrid().GetHex(attacker_dest);
+        List<HexCoordinates> neighborlist = attacker_dest_hex.GetNeighborCoordsAsList();
+        int selected_direction = HexHelper.GetFlatCornerFromVector(HexHelper.GetPositionFromCoords(attacker_dest_hex.GetCoords()) - HexHelper.GetPositionFromCoords(GetLocation()));
 
         return neighborlist[selected_direction];
     }
@@ -1052,8 +1052,8 @@ public partial class Actor : GridObject
         // A dead target passes this check whatever its action.
         if (action_def.m_SpecificActionType == SpecificActionType.Parry && !target.IsDead() && (target.GetAction().m_Type != ActionType.Attack)) //Exclude parrying a target that is not attacking
         {
-            LocalizedString target_covered = new LocalizedString("Game/HUD_label_44"); //"Target not attacking"
-            description = target_covered;
+            LocalizedString target_not_attacking = new LocalizedString("Game/HUD_label_44"); //"Target not attacking"
+            description = target_not_attacking;
             return false;
         }
 

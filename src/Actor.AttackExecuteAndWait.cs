@@ -169,14 +169,14 @@ public partial class Actor : GridObject
         target_actor.ReceiveInteraction(this);
 
         // Expend ammo if using ranged attack
-        int move_ap = m_CurrentActionDefinition.m_AmmunitionUsed;
+        int ammo_used = m_CurrentActionDefinition.m_AmmunitionUsed;
         if (HasWeapon()
             && m_CurrentActionDefinition.m_WeaponName == m_Weapon.m_Name)
         {
             // Ammo is clamped to 0..clip size, so a definition using more ammo than is held can
             // never go negative. The earlier ammo check already rejects that case when the weapon
             // names match.
-            m_Weapon.m_Ammunition = Mathf.Clamp(m_Weapon.m_Ammunition - move_ap, 0, m_Weapon.GetWeaponData().m_ShotsPerClip);
+            m_Weapon.m_Ammunition = Mathf.Clamp(m_Weapon.m_Ammunition - ammo_used, 0, m_Weapon.GetWeaponData().m_ShotsPerClip);
         }
 
         // Calculate final rotation if aim-only attack (without step).
@@ -430,10 +430,10 @@ public partial class Actor : GridObject
                     }
                     if (m_CurrentActionDefinition.m_TargetPush > 0)
                     {
-                        // The push cost from the target is summed, but this method never uses the
+                        // The push damage from the target is summed, but this method never uses the
                         // sum.
-                        target_actor.ReceivePush(this, attack_action.m_TargetMoveLocation, m_CurrentActionDefinition.m_ActionStepDuration, out int push_ap);                    
-                        move_ap_result += push_ap;
+                        target_actor.ReceivePush(this, attack_action.m_TargetMoveLocation, m_CurrentActionDefinition.m_ActionStepDuration, out int push_damage);                    
+                        move_ap_result += push_damage;
 
                         // Move the attacker if push.
                         if (attack_action.m_AttackerMoveLocation.X != -1)
@@ -646,22 +646,22 @@ public partial class Actor : GridObject
         }
         else
         {
-            string filename;
-            float additive;
-            bool isSetOverride;
-            GetMainAnimationClip(out filename, out additive, out isSetOverride);
+            string main_clip;
+            float main_transition;
+            bool disable_hand_override;
+            GetMainAnimationClip(out main_clip, out main_transition, out disable_hand_override);
 
-            // Set overrides skip the locomotion additive entirely.
-            string locomotionAdditive = isSetOverride ? null : GetLocomotionAdditive(true);
+            // A disabled hand override skips the locomotion additive entirely.
+            string locomotionAdditive = disable_hand_override ? null : GetLocomotionAdditive(true);
 
             // Action Wait Anim
-            if (string.IsNullOrEmpty(filename))
+            if (string.IsNullOrEmpty(main_clip))
             {
                 m_ActorPlayable.UpdateWithSingleClip(GetIdleClip(), 0f, locomotionAdditive);
             }
             else
             {
-                m_ActorPlayable.UpdateWithSingleClip(filename, 0f, locomotionAdditive);
+                m_ActorPlayable.UpdateWithSingleClip(main_clip, 0f, locomotionAdditive);
             }
 
             m_DestRotation = transform.rotation;

@@ -588,7 +588,7 @@ public partial class Actor : GridObject
     #endregion
 
 
-    #region Hanging
+    #region Death
     protected virtual void Die(Weapon weapon)
     {
         TimelineHandler th = TimelineHandler.Instance;
@@ -603,10 +603,10 @@ public partial class Actor : GridObject
         SetRagdoll(true);
         DisableLookAtIK(true);
         DisableAimIK(true);
-        AnimationRetargetingRuntime ikcontrol = this.transform.GetChild(0).GetComponent<AnimationRetargetingRuntime>();
-        if (ikcontrol)
+        AnimationRetargetingRuntime retargeting = this.transform.GetChild(0).GetComponent<AnimationRetargetingRuntime>();
+        if (retargeting)
         {
-            ikcontrol.isDead = true;
+            retargeting.isDead = true;
         }
         RootMotion.FinalIK.FullBodyBipedIK RS_ik = this.transform.GetChild(0).GetComponent<RootMotion.FinalIK.FullBodyBipedIK>();
         if (RS_ik)
@@ -643,14 +643,14 @@ public partial class Actor : GridObject
 
     public virtual void StepDeathTimer(float step)
     {
-        float disappear_range = 20.0f;
+        float disappear_delay = 20.0f;
         m_DeathDisappearTimer += step;
-        if (m_DeathDisappearTimer < disappear_range + 1.0f)
+        if (m_DeathDisappearTimer < disappear_delay + 1.0f)
         {
             // Hide the body at once if its hex is not visible to the player. Otherwise hide it
             // only on the single step where the timer crosses 20. The outer bound of 21 stops any
             // more triggers after that.
-            if (!GridRenderer.Instance.GetHexGrid().GetHex(GetLocation()).GetPlayerVisible() || (m_DeathDisappearTimer - step < disappear_range && m_DeathDisappearTimer >= disappear_range))
+            if (!GridRenderer.Instance.GetHexGrid().GetHex(GetLocation()).GetPlayerVisible() || (m_DeathDisappearTimer - step < disappear_delay && m_DeathDisappearTimer >= disappear_delay))
             {
                 //Hide UI elements. The rest is disappearing in the coroutine.
                 TimelineHandler.Instance.SetActionBlockVisibility(GetName(), false);
@@ -746,7 +746,7 @@ public partial class Actor : GridObject
     #endregion
 
     #region Animation Getters
-    private void GetMainAnimationClip(out string main_clip, out float main_duration, out bool hand_pos_disable)
+    private void GetMainAnimationClip(out string main_clip, out float main_transition, out bool hand_pos_disable)
     {
         // The first clip pair whose state requirement matches the current state wins, so the order
         // in the array sets priority. If none match, this returns null or zero.
@@ -759,14 +759,14 @@ public partial class Actor : GridObject
                 if (StateCheck((int)pair.m_StateRequirement))
                 {
                     main_clip = pair.m_MainClip;
-                    main_duration = pair.m_MainTransition;
+                    main_transition = pair.m_MainTransition;
                     hand_pos_disable = pair.DisableWeaponHandOverride;
                     return;
                 }
             }
         }
         main_clip = null;
-        main_duration = 0.0f;
+        main_transition = 0.0f;
         hand_pos_disable = false;
     }
 

@@ -69,25 +69,25 @@ public partial class Actor : GridObject
         }
         else if (new_marker.GetType() == typeof(ReplayAddEnvWeapon))
         {
-            ReplayAddEnvWeapon Add = new_marker as ReplayAddEnvWeapon;
+            ReplayAddEnvWeapon add_marker = new_marker as ReplayAddEnvWeapon;
             
             // The dropped weapon is moved into this actor's scene and registered by its ID, so a
             // later ReplayRemEnvWeapon can find it. Adding the same ID twice throws.
-            GameObject weapon = Instantiate(DataLoader.m_WeaponDataMap[Add.m_WeaponData].m_Prefab);
+            GameObject weapon = Instantiate(DataLoader.m_WeaponDataMap[add_marker.m_WeaponData].m_Prefab);
             UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(weapon, gameObject.scene);
-            weapon.transform.position = Add.m_Position;
-            weapon.transform.rotation = Add.m_Rotation;
+            weapon.transform.position = add_marker.m_Position;
+            weapon.transform.rotation = add_marker.m_Rotation;
             // add to dropped map
-            ReplayHandler.Instance.DroppedWeaponMap.Add(Add.m_WeaponID, weapon);
+            ReplayHandler.Instance.DroppedWeaponMap.Add(add_marker.m_WeaponID, weapon);
 
         }
         else if (new_marker.GetType() == typeof(ReplayRemEnvWeapon))
         {
-            ReplayRemEnvWeapon Remove = new_marker as ReplayRemEnvWeapon;
+            ReplayRemEnvWeapon remove_marker = new_marker as ReplayRemEnvWeapon;
             // The ID must already be in DroppedWeaponMap; an unknown ID throws before anything is
             // destroyed.
-            Destroy(ReplayHandler.Instance.DroppedWeaponMap[Remove.m_weaponID]);
-            ReplayHandler.Instance.DroppedWeaponMap.Remove(Remove.m_weaponID);
+            Destroy(ReplayHandler.Instance.DroppedWeaponMap[remove_marker.m_weaponID]);
+            ReplayHandler.Instance.DroppedWeaponMap.Remove(remove_marker.m_weaponID);
         }
 
         // After death, markers are no longer queued or applied, except for the weapon markers
@@ -525,8 +525,8 @@ public partial class Actor : GridObject
         }
         else
         {
-            Vector3 target_to_self = (m_IKLookAtTransform.position - transform.position).normalized;
-            float front_factor = Vector3.Dot(target_to_self, transform.forward);
+            Vector3 self_to_target = (m_IKLookAtTransform.position - transform.position).normalized;
+            float front_factor = Vector3.Dot(self_to_target, transform.forward);
 
             // The aim slows down as it nears the target. Within 0.1 units the speed scales
             // linearly down toward zero, so it does not overshoot.
@@ -695,17 +695,17 @@ public partial class Actor : GridObject
     public void RagdollImpact(Vector3 relative_velocity)
     {
 
-        List<AK.Wwise.Event> m_RagdollImpactEvents = DataLoader.m_GlobalData.m_RagdollImpactEvents;
+        List<AK.Wwise.Event> impact_events = DataLoader.m_GlobalData.m_RagdollImpactEvents;
 
         // choose a pain impact
 
-        int impact_choice = Random.Range(0, m_RagdollImpactEvents.Count);
+        int impact_choice = Random.Range(0, impact_events.Count);
         // Two picks are made on their own, so the same impact can play twice. An empty event list
         // throws on indexing.
-        int impact_choice2 = Random.Range(0, m_RagdollImpactEvents.Count);
+        int impact_choice2 = Random.Range(0, impact_events.Count);
 
-        m_RagdollImpactEvents[impact_choice].Post(gameObject);
-        m_RagdollImpactEvents[impact_choice2].Post(gameObject);
+        impact_events[impact_choice].Post(gameObject);
+        impact_events[impact_choice2].Post(gameObject);
     }
 
     public void EventClipOverride(string clip)

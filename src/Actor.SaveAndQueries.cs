@@ -226,10 +226,10 @@ public partial class Actor : GridObject
             return;
         }
 
-        Transform[] hips = GetRigRoot().GetComponentsInChildren<Transform>();
+        Transform[] rig_bones = GetRigRoot().GetComponentsInChildren<Transform>();
         // Every matching bone is checked, so if the name appears more than once the last match
         // becomes the holster parent.
-        foreach (Transform t in hips)
+        foreach (Transform t in rig_bones)
         {
             if (t.name == "aux_M_1_aux_bind")
             {
@@ -598,7 +598,7 @@ public partial class Actor : GridObject
         // The part that was hit gets the full force and the other part gets 80% of it. For
         // example, a force of 100 gives the non-hit part 80.
         Vector3 force = m_RagdollDir * m_RagdollForce; 
-        Vector3 head_force = m_RagdollDir * (m_RagdollForce * 0.8f);
+        Vector3 reduced_force = m_RagdollDir * (m_RagdollForce * 0.8f);
 
         for (int i = 0; i < m_RigidBodyList.Count; i++)
         {
@@ -618,12 +618,12 @@ public partial class Actor : GridObject
             if(m_RagdollPoint == HitPoint.Head)
             {
                 m_HeadRigidBody.AddForce(force);
-                m_RigidBody.AddForce(head_force);
+                m_RigidBody.AddForce(reduced_force);
             }
             else if(m_RagdollPoint == HitPoint.Body)
             {
                 m_RigidBody.AddForce(force);
-                m_HeadRigidBody.AddForce(head_force);
+                m_HeadRigidBody.AddForce(reduced_force);
             }
 
             // m_VoiceIndex must be a valid index into the death event list.
