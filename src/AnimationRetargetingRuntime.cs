@@ -162,13 +162,13 @@ public class AnimationRetargetingRuntime : MonoBehaviour
     /// </summary>
     void GetOverrideClips()
     {
-        var m_clipOverRides = new List<KeyValuePair<AnimationClip, AnimationClip>>(m_animatorOverrideController.overridesCount);
-        m_animatorOverrideController.GetOverrides(m_clipOverRides);
-        for (int i = 0; i < m_clipOverRides.Count; i++)
+        var overrides = new List<KeyValuePair<AnimationClip, AnimationClip>>(m_animatorOverrideController.overridesCount);
+        m_animatorOverrideController.GetOverrides(overrides);
+        for (int i = 0; i < overrides.Count; i++)
         {
-            if (m_clipOverRides[i].Value != null)
+            if (overrides[i].Value != null)
             {
-                m_clips2Override.Add(m_clipOverRides[i].Key.name);
+                m_clips2Override.Add(overrides[i].Key.name);
             }
         }
     }

@@ -81,8 +81,8 @@ public class ChessClock : MonoBehaviour
         // Shows whole seconds and hundredths. For example, 1.37 shows "01" and "37".
         SecondsText.text = ((int)Timer).ToString("00");
 
-        int milis = (int)((Timer - (int)Timer) * 100.0f);
-        MilliText.text = (milis).ToString("00");
+        int hundredths = (int)((Timer - (int)Timer) * 100.0f);
+        MilliText.text = (hundredths).ToString("00");
 
 
         // The danger state starts at 1 second or less. The gradient pulses once, on entry only.

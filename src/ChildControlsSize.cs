@@ -25,16 +25,16 @@ public class ChildControlsSize : LayoutGroup
 	{
 		// Axis 0 is horizontal, 1 vertical. With padding 10 and a child preferring 100, the
 		// preferred size is 110.
-		float num = ((axis == 0) ? base.padding.horizontal : base.padding.vertical);
-		float num2 = num;
-		float num3 = 0f;
+		float totalMin = ((axis == 0) ? base.padding.horizontal : base.padding.vertical);
+		float totalPreferred = totalMin;
+		float totalFlexible = 0f;
 		float minSize = LayoutUtility.GetMinSize(controllingChild, axis);
 		float preferredSize = LayoutUtility.GetPreferredSize(controllingChild, axis);
 		float flexibleSize = LayoutUtility.GetFlexibleSize(controllingChild, axis);
-		num += minSize;
-		num2 += preferredSize;
-		num3 += flexibleSize;
-		SetLayoutInputForAxis(num, num2, num3, axis);
+		totalMin += minSize;
+		totalPreferred += preferredSize;
+		totalFlexible += flexibleSize;
+		SetLayoutInputForAxis(totalMin, totalPreferred, totalFlexible, axis);
 	}
 
 	public override void SetLayoutHorizontal()

@@ -900,20 +900,20 @@ public class CompActor : Actor
             }
         }
         
-        int scalar = -100;
-        int index = 0;
+        int best_score = -100;
+        int best_index = 0;
         // Score is distance from the player minus distance walked. A hex 6 from the player and 2
         // from the actor scores 4; ties keep the first hex found.
         for (int i = 0; i < neighbors.Count; i++)
         {
             Hex check_hex = neighbors[i];
             int actor_distance = HexHelper.Distance (check_hex.GetCoords(), GetLocation());
-            int distance = HexHelper.Distance (check_hex.GetCoords(), pa.GetLocation()) - actor_distance;
+            int score = HexHelper.Distance (check_hex.GetCoords(), pa.GetLocation()) - actor_distance;
 
-            if (distance > scalar)
+            if (score > best_score)
             {
-                scalar = distance;
-                index = i;
+                best_score = score;
+                best_index = i;
             }
         }
 
@@ -923,7 +923,7 @@ public class CompActor : Actor
             return false;
         }
 
-        hex = neighbors[index];
+        hex = neighbors[best_index];
         return true;
     }
 
@@ -1710,8 +1710,8 @@ public class CompActor : Actor
                         }
                     }
                     
-                    float focus_percent = (float)MathN.Map (num_interacting, 0, 3, 1, 4);
-                    if (action_def.m_FocusSelfAdjust > 0 && m_Focus <= focus_percent)
+                    float focus_threshold = (float)MathN.Map (num_interacting, 0, 3, 1, 4);
+                    if (action_def.m_FocusSelfAdjust > 0 && m_Focus <= focus_threshold)
                     {
                         UnityEngine.Debug.Log (GetName() + " retreating for focus.");
                         return true;

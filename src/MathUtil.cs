@@ -30,15 +30,15 @@ public static class MathUtil
     }
 
     /// <summary>
-    /// The straight line through (from1, to1) and (from2, to2) taken at value, not clamped:
+    /// The straight line through (inLow, outLow) and (inHigh, outHigh) taken at value, not clamped:
     /// Remap(v, low, 0, high, 1) is 0 at low and 1 at high.
     /// </summary>
-    public static float Remap(float value, float from1, float to1, float from2, float to2)
+    public static float Remap(float value, float inLow, float outLow, float inHigh, float outHigh)
     {
-        if (from2 == from1)
+        if (inHigh == inLow)
         {
-            return to1;
+            return outLow;
         }
-        return to1 + (value - from1) / (from2 - from1) * (to2 - to1);
+        return outLow + (value - inLow) / (inHigh - inLow) * (outHigh - outLow);
     }
 }

@@ -166,8 +166,8 @@ public class PlayerActor : Actor
 	{
 		base.Initialize();
 
-		GameObject m_CancelPrefab = (GameObject)Instantiate(Resources.Load<GameObject>("Actor/Prefabs/MoveCursorTooltip"));
-		m_MoveCursorTooltip = m_CancelPrefab.GetComponent<MoveCursorTooltip>();
+		GameObject move_cursor_tooltip = Instantiate(Resources.Load<GameObject>("Actor/Prefabs/MoveCursorTooltip"));
+		m_MoveCursorTooltip = move_cursor_tooltip.GetComponent<MoveCursorTooltip>();
 		m_MoveCursorTooltip.Initialize(GetCamera(), LevelHandler.Instance.GetTargetContainer());
         GameObject interrupt_pointer_prefab = Instantiate((GameObject)Resources.Load("Actor/Prefabs/InterruptPointer", typeof(GameObject)));
         m_InterruptPointer = interrupt_pointer_prefab.GetComponent<InterruptPointer>();
@@ -985,11 +985,11 @@ public class PlayerActor : Actor
 				ActionModContainer container = GetActionModContainer(def.m_Name);
 
                 // Here 0 or 1 is used as a multiplier on the damage below.
-                int has_health_left_mod = target.GetActorDefinition().m_IgnoreHealthMeleeDamage && Actor.IsActionMelee(def.m_SpecificActionType) ? 0 : 1;
+                int damage_multiplier = target.GetActorDefinition().m_IgnoreHealthMeleeDamage && Actor.IsActionMelee(def.m_SpecificActionType) ? 0 : 1;
 				// Damage plus the modifier is clamped to 0..1000. It is then zeroed when the
 				// target ignores melee health damage and this action is melee. For example, a base
 				// of 3 and a modifier of +2 give 5, or 0 against such a target.
-				int damage_with_mod = Mathf.Clamp(def.m_Damage + GetActionModContainerResultInt(def.m_Name, ActionModifier.Result.HealthTargetAdjust), 0, 1000) * has_health_left_mod;
+				int damage_with_mod = Mathf.Clamp(def.m_Damage + GetActionModContainerResultInt(def.m_Name, ActionModifier.Result.HealthTargetAdjust), 0, 1000) * damage_multiplier;
 				// The focus change on the target is clamped to -1000..0, so the button never shows
 				// a focus gain.
 				int focus_loss_with_mod = Mathf.Clamp(def.m_FocusTargetAdjust + GetActionModContainerResultInt(def.m_Name, ActionModifier.Result.FocusTargetAdjust), -1000, 0);
@@ -1201,8 +1201,8 @@ public class PlayerActor : Actor
 		
 		// Same melee-immune rule as the button stats, but without the clamp, so the preview uses
 		// the raw sum.
-		int has_health_left = target.GetActorDefinition().m_IgnoreHealthMeleeDamage && Actor.IsActionMelee(m_CurrentActionDefinition.m_SpecificActionType) ? 0 : 1;
-		int damage = (m_CurrentActionDefinition.m_Damage + GetActionModContainerResultInt(m_CurrentActionDefinition.m_Name, ActionModifier.Result.HealthTargetAdjust)) * has_health_left;
+		int damage_multiplier = target.GetActorDefinition().m_IgnoreHealthMeleeDamage && Actor.IsActionMelee(m_CurrentActionDefinition.m_SpecificActionType) ? 0 : 1;
+		int damage = (m_CurrentActionDefinition.m_Damage + GetActionModContainerResultInt(m_CurrentActionDefinition.m_Name, ActionModifier.Result.HealthTargetAdjust)) * damage_multiplier;
 		int focus = m_CurrentActionDefinition.m_FocusTargetAdjust + GetActionModContainerResultInt(m_CurrentActionDefinition.m_Name, ActionModifier.Result.FocusTargetAdjust);
 		// Damage is passed negated because the preview takes a health change.
 		target.PreviewDamage(-damage, focus);

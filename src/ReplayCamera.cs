@@ -291,15 +291,15 @@ public class ReplayCamera
             UpdateTransform();
             new_camera.gameObject.SetActive(true);
             CameraState new_state = new_camera.m_VirtualCam.State;
-            CinemachineGroupComposer m_Composer = new_camera.m_VirtualCam.GetCinemachineComponent<CinemachineGroupComposer>();
-            CinemachineTrackedDolly m_Dolly = new_camera.m_VirtualCam.GetCinemachineComponent<CinemachineTrackedDolly>();
+            CinemachineGroupComposer composer = new_camera.m_VirtualCam.GetCinemachineComponent<CinemachineGroupComposer>();
+            CinemachineTrackedDolly dolly = new_camera.m_VirtualCam.GetCinemachineComponent<CinemachineTrackedDolly>();
 
-            bool track_dolly = (m_Dolly) ? true : false;
+            bool track_dolly = (dolly) ? true : false;
 
 
             // Composer is assumed present; a preset without a CinemachineGroupComposer throws
             // here.
-            m_Composer.MutateCameraState(ref new_state, -1f);
+            composer.MutateCameraState(ref new_state, -1f);
         }
     }
 

@@ -49,22 +49,22 @@ public class SelectorGroupControl : MonoBehaviour
 	/// </summary>
 	public void OnLeft()
 	{
-		int num = --currentIndex;
-		if (num < 0)
+		int newIndex = --currentIndex;
+		if (newIndex < 0)
 		{
-			num = content.Count - 1;
+			newIndex = content.Count - 1;
 		}
-		SetIndex(num);
+		SetIndex(newIndex);
 	}
 
 	public void OnRight()
 	{
-		int num = ++currentIndex;
-		if (num > content.Count - 1)
+		int newIndex = ++currentIndex;
+		if (newIndex > content.Count - 1)
 		{
-			num = 0;
+			newIndex = 0;
 		}
-		SetIndex(num);
+		SetIndex(newIndex);
 	}
 
 	/// <summary>

@@ -217,11 +217,11 @@ public class SquadHandler : MonoBehaviour
         {
             var phase_string = trigger_string.Replace("_advance_phase_", "");
 
-            int num = -1000;
+            int phase = -1000;
 
-            if(int.TryParse(phase_string, out num))
+            if(int.TryParse(phase_string, out phase))
             {
-                SetPhase(num);
+                SetPhase(phase);
             }
             else
             {
@@ -245,14 +245,14 @@ public class SquadHandler : MonoBehaviour
 
         string group_name = split[0];
 
-        int num = -1;
-        if(!int.TryParse(split[1], out num))
+        int spawn_count = -1;
+        if(!int.TryParse(split[1], out spawn_count))
         {
             Debug.Log("Attempted parsing of a spawn number failed in string " + spawn_string);
             return; 
         }
 
-        Debug.Log("Trigger spawning " + num + " from group " + group_name);
+        Debug.Log("Trigger spawning " + spawn_count + " from group " + group_name);
 
         if (m_SpawnedGroups.Contains(group_name))
             return;
@@ -270,7 +270,7 @@ public class SquadHandler : MonoBehaviour
             {
                 if (spawner.Spawn(""))
                     count++;
-                if (count == num)
+                if (count == spawn_count)
                     return;
             }
         }

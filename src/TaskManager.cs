@@ -35,8 +35,8 @@ public class TaskManager : Singleton<TaskManager>
 		{
 			// Keeps going within one frame while tasks finish, so a chain of instant tasks all run
 			// in a single Update instead of one per frame.
-			bool flag = true;
-			while (flag)
+			bool keepRunning = true;
+			while (keepRunning)
 			{
 				global::FrontendFramework.Tasks.CoreTasks.Task.Status status = currentTask.Execute(deltaTime);
 				// A failed task stays current and blocks the queue; it will be executed again next
@@ -44,7 +44,7 @@ public class TaskManager : Singleton<TaskManager>
 				if (status == global::FrontendFramework.Tasks.CoreTasks.Task.Status.Failed)
 				{
 					Debug.LogError((object)"[TASKMANAGER] Task has failed!! TODO proper task error handling, sorry this isnt helpful");
-					flag = false;
+					keepRunning = false;
 				}
 				else if (status == global::FrontendFramework.Tasks.CoreTasks.Task.Status.Finished)
 				{
@@ -55,12 +55,12 @@ public class TaskManager : Singleton<TaskManager>
 					// Empty queue: stop looping until EnqueTask starts something.
 					if (currentTask == null)
 					{
-						flag = false;
+						keepRunning = false;
 					}
 				}
 				else
 				{
-					flag = false;
+					keepRunning = false;
 				}
 			}
 		}
