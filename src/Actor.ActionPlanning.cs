@@ -61,7 +61,7 @@ public partial class Actor : GridObject
         // e.g. a 4-hex path with 0.5 per step and no modifiers costs 0.5 * 3 = 1.5. The modifier
         // is added to the step count, so it scales with the per-step duration.
         this_move_value.m_Duration = m_CurrentActionDefinition.m_Duration * ((float)m_MoveSteps - 1 + GetModifierFloatAdjust(ActionModifier.Result.DurationAdjust)); //Final cost is duration * per step cost, there are as many steps as hexes in the path minus one, assuming the path includes the unit's current hex
-        this_move_value.m_ExecutionPoints = LoadExecutonPoints(action_def.m_ExecutionPoints, this_move_value.m_Duration);
+        this_move_value.m_ExecutionPoints = GetExecutionPoints(action_def.m_ExecutionPoints, this_move_value.m_Duration);
         this_move_value.m_ExecutionTexts = null;
         this_move_value.m_ActorName = name;
         this_move_value.m_Start = GetLocation();
@@ -111,7 +111,7 @@ public partial class Actor : GridObject
         this_attack_value.m_BrightDisplay = true;
         // Execution points are loaded after the step time has been added, so a definition without
         // points fires once at the full duration, walk included.
-        this_attack_value.m_ExecutionPoints = LoadExecutonPoints(action_def.m_ExecutionPoints, this_attack_value.m_Duration);
+        this_attack_value.m_ExecutionPoints = GetExecutionPoints(action_def.m_ExecutionPoints, this_attack_value.m_Duration);
         // Every execution point gets the same hit-chance label, since the chance is computed once
         // for the target.
         this_attack_value.m_ExecutionTexts = GetHitChanceStringArray(GetAttackHitChance(_target), this_attack_value.m_ExecutionPoints.Length);
@@ -160,7 +160,7 @@ public partial class Actor : GridObject
         // A wait uses the flat definition duration plus the summed DurationAdjust modifiers, with
         // no per-step scaling.
         this_action_value.m_Duration = action_def.m_Duration + GetModifierFloatAdjust(ActionModifier.Result.DurationAdjust);
-        this_action_value.m_ExecutionPoints = LoadExecutonPoints(action_def.m_ExecutionPoints, this_action_value.m_Duration);
+        this_action_value.m_ExecutionPoints = GetExecutionPoints(action_def.m_ExecutionPoints, this_action_value.m_Duration);
         this_action_value.m_ExecutionTexts = null;
         this_action_value.m_ActorName = name;
         this_action_value.m_PauseOnComplete = pause_complete;
@@ -192,7 +192,7 @@ public partial class Actor : GridObject
 
         this_action_value.m_Duration = duration;
         this_action_value.m_ActorName = name;
-        this_action_value.m_ExecutionPoints = LoadExecutonPoints(action_def.m_ExecutionPoints, this_action_value.m_Duration);
+        this_action_value.m_ExecutionPoints = GetExecutionPoints(action_def.m_ExecutionPoints, this_action_value.m_Duration);
         this_action_value.m_ExecutionTexts = null;
         this_action_value.m_PauseOnComplete = pause_complete;
         this_action_value.m_Name = action_def.m_DisplayName;
@@ -233,7 +233,7 @@ public partial class Actor : GridObject
     /// With no authored points, the action executes once at its end, e.g. a 2.0 duration gives
     /// {2.0}. Authored points are returned as the same array reference, not a copy.
     /// </summary>
-    protected float[] LoadExecutonPoints(float[] execution_points, float action_duration)
+    protected float[] GetExecutionPoints(float[] execution_points, float action_duration)
     {
         if (execution_points == null || execution_points.Length == 0)
         {
@@ -374,7 +374,7 @@ public partial class Actor : GridObject
 
             // A door action is offered only when this hex carries the Door flag, no timed door is
             // pending here, and the first linked door hex is currently not walkable.
-            if (UtilN.FlagMaskCheck2((int)hex_location.GetEnvironmentType(), (int)Hex.EnvironmentType.Door) && !TimelineHandler.Instance.IsTimedDoorInList(hex_location.GetCoords()) && !hex_location.GetDoorList()[0].GetHex().GetWalkable())
+            if (UtilN.HasAnyFlag((int)hex_location.GetEnvironmentType(), (int)Hex.EnvironmentType.Door) && !TimelineHandler.Instance.IsTimedDoorInList(hex_location.GetCoords()) && !hex_location.GetDoorList()[0].GetHex().GetWalkable())
             {
                 ActionDefinition door_def = ActionDefinition.GetOpenDoorAction(hex_location.GetSwitchDuration(), hex_location.GetElevatorStyle());
                 m_IncidentalActionDefList.Add(door_def);

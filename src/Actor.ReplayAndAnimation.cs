@@ -379,7 +379,7 @@ public partial class Actor : GridObject
     /// path position, the attack sustain, or the reaction sustain or recover. It does nothing
     /// during replay.
     /// </summary>
-    protected void PlaybleCompletedClipOnce()
+    protected void PlayableCompletedClipOnce()
     {
         if (m_InitializedForReplay)
         {

@@ -867,7 +867,7 @@ public partial class Actor : GridObject
     /// <summary>
     /// True when any requested bit is set.
     /// </summary>
-    public bool StateCheck2(int check_state)
+    public bool HasAnyState(int check_state)
     {
         return ((check_state & m_StateFlags) != 0);
     }

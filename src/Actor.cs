@@ -305,14 +305,14 @@ public partial class Actor : GridObject {
             ActionDefinition action_def = GetActionDefinitionByName("_spawn");
             m_ActorPlayable.UpdateWithSingleClip(action_def.m_AnimationClips[0].m_MainClip, 0f, GetLocomotionAdditive(false));
             m_ActorPlayable.Initialize();
-            m_ActorPlayable.CurrentClipPlayedOnce += PlaybleCompletedClipOnce;
+            m_ActorPlayable.CurrentClipPlayedOnce += PlayableCompletedClipOnce;
 
         } else {
             // Until the timeline is ready for action
 
             m_ActorPlayable.UpdateWithSingleClip(GetIdleClip(), 0f, GetLocomotionAdditive(false));
             m_ActorPlayable.Initialize();
-            m_ActorPlayable.CurrentClipPlayedOnce += PlaybleCompletedClipOnce;
+            m_ActorPlayable.CurrentClipPlayedOnce += PlayableCompletedClipOnce;
 
             // The idle clip is advanced one second so a non-spawning actor starts mid-idle and not
             // on frame zero.

@@ -24,7 +24,7 @@ public class AttackAnimCollection : ScriptableObject
         foreach (AttackAnimData data in m_DataList)
         {
             // Get rig types
-            if (UtilN.FlagMaskCheck2((int)rig_type, (int)data.m_RigType)
+            if (UtilN.HasAnyFlag((int)rig_type, (int)data.m_RigType)
             // Find the correct ones
             && data.GetClipByAngleExact(data.m_ExecuteClipSet, AttackAnimData.AngleType.TargetFacing, target_facing_angle) != null)
             {

@@ -1572,7 +1572,7 @@ public class CompActor : Actor
             left_stun_action.m_PauseOnComplete = false;
             left_stun_action.m_Name = left_stun_action_def.m_DisplayName;
             left_stun_action.m_Term = left_stun_action_def.m_NameTerm.mTerm;
-            left_stun_action.m_ExecutionPoints = LoadExecutonPoints (left_stun_action_def.m_ExecutionPoints, left_stun_action.m_Duration);
+            left_stun_action.m_ExecutionPoints = GetExecutionPoints (left_stun_action_def.m_ExecutionPoints, left_stun_action.m_Duration);
             left_stun_action.m_ExecutionTexts = null;
             
             m_NextAction = left_stun_action;

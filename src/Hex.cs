@@ -168,12 +168,12 @@ public class Hex
             return true;
         }
 
-        if (UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.SeeOnly))
+        if (UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.SeeOnly))
         {
             return true;
         }
 
-        if (UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.HalfHeightBlock))
+        if (UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.HalfHeightBlock))
         {
             return true;
         }
@@ -196,7 +196,7 @@ public class Hex
             return true;
         }
 
-        if (UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.SeeOnly))
+        if (UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.SeeOnly))
         {
             return true;
         }
@@ -225,14 +225,14 @@ public class Hex
 
         // Doors and breakable walls are checked first, so m_Walkable decides for them even if
         // other bits such as DoorSwitch are also set.
-        if (UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.Door) || UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.BreakableWall))
+        if (UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.Door) || UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.BreakableWall))
         {
             return m_Walkable;
         }
 
         // A value of zero means no environment flags, which is plain floor. No enum member has
         // that value. Door switches stay walkable whatever other bits are set.
-        if (m_EnvironmentType == (EnvironmentType)0 || UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.DoorSwitch))
+        if (m_EnvironmentType == (EnvironmentType)0 || UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.DoorSwitch))
         {
             return true;
         }
@@ -251,7 +251,7 @@ public class Hex
 
         // Lethal hexes and breakable walls accept a push even though they cannot be walked into.
         // The out flag tells the caller the pushed unit halts here.
-        if(UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.InstantDeath) || UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.BreakableWall))
+        if(UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.InstantDeath) || UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.BreakableWall))
         {
             stop = true;
             return true;
@@ -438,8 +438,8 @@ public class Hex
     {
         // Only doors, breakable walls and hexes with trigger strings produce a save record. For
         // every other hex this returns null, and callers must skip it.
-        if (UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.Door)
-            || UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.BreakableWall)
+        if (UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.Door)
+            || UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.BreakableWall)
             || m_TriggerStrings != null)
         {
             SaveHex temp = new SaveHex();
@@ -460,7 +460,7 @@ public class Hex
 
         // Open doors have their visuals restored on load. This needs m_HexObject to be assigned
         // before loading.
-        if (m_Walkable && UtilN.FlagMaskCheck2((int)m_EnvironmentType, (int)EnvironmentType.Door))
+        if (m_Walkable && UtilN.HasAnyFlag((int)m_EnvironmentType, (int)EnvironmentType.Door))
         {
             m_HexObject.SetDoorsOpen();
         }

@@ -179,7 +179,7 @@ public class HexGrid {
 
                 // A cell counts only when the NamedDoor flag is set and it also has a non-empty
                 // door name.
-                if (UtilN.FlagMaskCheck2((int)hex_item.GetEnvironmentType(), (int)Hex.EnvironmentType.NamedDoor) &&
+                if (UtilN.HasAnyFlag((int)hex_item.GetEnvironmentType(), (int)Hex.EnvironmentType.NamedDoor) &&
                     !string.IsNullOrEmpty(hex_item.GetDoorName()))
                 {
                     result.Add(hex_item);
@@ -200,7 +200,7 @@ public class HexGrid {
             {
                 Hex hex_item = GetHexObject(x, z).GetHex();
 
-                if (UtilN.FlagMaskCheck2((int)hex_item.GetEnvironmentType(), (int)Hex.EnvironmentType.DoorSwitch))
+                if (UtilN.HasAnyFlag((int)hex_item.GetEnvironmentType(), (int)Hex.EnvironmentType.DoorSwitch))
                 {
                     result.Add(hex_item);
                 }

@@ -41,7 +41,7 @@ public class HexObject : MonoBehaviour
         StartCoroutine(DelayStart());
 
         // Only DOOR tiles get an action button, so m_Button stays null on every other tile.
-        if (UtilN.FlagMaskCheck2((int)m_Hex.GetEnvironmentType(), (int)Hex.EnvironmentType.Door))
+        if (UtilN.HasAnyFlag((int)m_Hex.GetEnvironmentType(), (int)Hex.EnvironmentType.Door))
         {
             ActionDefinition action = ActionDefinition.GetOpenDoorAction(m_Hex.GetSwitchDuration(), m_Hex.GetElevatorStyle());
             // The button icon follows the hex's elevator style: an elevator sprite when it is set,
@@ -141,8 +141,8 @@ public class HexObject : MonoBehaviour
         m_Hex.SetPlayerVisibility(value);
 
         // WATER and SPECIAL_NO_SHOW tiles are never drawn here, even when the player can see them.
-        if(UtilN.FlagMaskCheck2((int)m_Hex.GetEnvironmentType(), (int)Hex.EnvironmentType.Water)  
-            || UtilN.FlagMaskCheck2((int)m_Hex.GetEnvironmentType(), (int)Hex.EnvironmentType.SpecialNoShow))
+        if(UtilN.HasAnyFlag((int)m_Hex.GetEnvironmentType(), (int)Hex.EnvironmentType.Water)  
+            || UtilN.HasAnyFlag((int)m_Hex.GetEnvironmentType(), (int)Hex.EnvironmentType.SpecialNoShow))
         {
             m_Renderer.enabled = false;
         }

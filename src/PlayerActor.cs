@@ -1458,7 +1458,7 @@ public class PlayerActor : Actor
 			forced_action.m_PauseOnComplete = true;
 			forced_action.m_Name = stun_def.m_DisplayName;
 			forced_action.m_Term = stun_def.m_NameTerm.mTerm;
-			forced_action.m_ExecutionPoints = LoadExecutonPoints(stun_def.m_ExecutionPoints, forced_action.m_Duration);
+			forced_action.m_ExecutionPoints = GetExecutionPoints(stun_def.m_ExecutionPoints, forced_action.m_Duration);
 			forced_action.m_ExecutionTexts = null;
 			m_NextForcedAction = forced_action;
 		}

@@ -7,7 +7,7 @@ public static class UtilN
     /// True when value and mask share at least one set bit, e.g. an environment type that has the
     /// Door flag among others, or a rig type that is one of a data asset's rigs.
     /// </summary>
-    public static bool FlagMaskCheck2(int value, int mask)
+    public static bool HasAnyFlag(int value, int mask)
     {
         return (value & mask) != 0;
     }

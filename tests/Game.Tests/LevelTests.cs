@@ -121,11 +121,11 @@ namespace Game.Tests
 
             level.UseButton("crouch");
             Assert.True(level.RunUntilPaused());
-            Assert.True(player.StateCheck2((int)ActorState.Crouched));
+            Assert.True(player.HasAnyState((int)ActorState.Crouched));
 
             level.UseButton("stand");
             Assert.True(level.RunUntilPaused());
-            Assert.False(player.StateCheck2((int)ActorState.Crouched));
+            Assert.False(player.HasAnyState((int)ActorState.Crouched));
         }
     
         [Fact]
