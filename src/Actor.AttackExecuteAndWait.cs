@@ -42,7 +42,7 @@ public partial class Actor : GridObject
         if (exec_index == (m_CurrentActionDefinition.m_ExecutionPoints.Length - 1)
             && (IsComp() && m_CurrentSpecificActionType == SpecificActionType.Shoot))
         {
-            ((PlayerActor)PlayerActor.Instance).DeRegisterShootingActor(this);
+            PlayerActor.Instance.DeRegisterShootingActor(this);
         }
 
         // Modifiers are refreshed before the hit-chance and damage getters below read them.
@@ -544,7 +544,7 @@ public partial class Actor : GridObject
         {
             if (IsComp())
             {
-                ((PlayerActor)PlayerActor.Instance).DeRegisterShootingActor(this);
+                PlayerActor.Instance.DeRegisterShootingActor(this);
             }
 
             // No full-body blend animations in action list.
@@ -554,7 +554,7 @@ public partial class Actor : GridObject
         {
             if (IsComp())
             {
-                ((PlayerActor)PlayerActor.Instance).DeRegisterShootingActor(this);
+                PlayerActor.Instance.DeRegisterShootingActor(this);
             }
         }
         else if (m_CurrentSpecificActionType == SpecificActionType.Strike)

@@ -175,7 +175,7 @@ public partial class Actor : GridObject
     }
     void InitializeInterfaceTarget()
     {
-        GameObject inter_object = (GameObject)Instantiate((GameObject)Resources.Load("Actor/Prefabs/ActorTarget", typeof(GameObject)));
+        GameObject inter_object = Instantiate((GameObject)Resources.Load("Actor/Prefabs/ActorTarget", typeof(GameObject)));
         m_InterfaceTarget = inter_object.GetComponent<ActorInterfaceTarget>();
         m_InterfaceTarget.Initialize(m_HeadRigidBody.transform, PlayerActor.Instance.GetCamera(), LevelHandler.Instance.GetTargetContainer(), this);
     }
@@ -196,7 +196,7 @@ public partial class Actor : GridObject
         // fallback, so no prefab is created.
         if (m_StatDisplay != null) { return; }
 
-        GameObject stat_object = (GameObject)Instantiate((GameObject)Resources.Load("Actor/Prefabs/ActorStats", typeof(GameObject)));
+        GameObject stat_object = Instantiate((GameObject)Resources.Load("Actor/Prefabs/ActorStats", typeof(GameObject)));
         m_StatDisplay = stat_object.GetComponent<ActorStatDisplay>();
         m_StatDisplay.Initialize(m_HeadRigidBody.transform, PlayerActor.Instance.GetCamera(), LevelHandler.Instance.GetTargetContainer(), m_ActorDefinition.m_NameTerm.mTerm);
         m_StatDisplay.gameObject.SetActive(false);

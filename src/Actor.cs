@@ -275,7 +275,7 @@ public partial class Actor : GridObject {
 
         m_MovePath = new List<Hex>();
 
-        GameObject path_go = (GameObject)GameObject.Instantiate((GameObject)Resources.Load("Actor/Prefabs/MoveLine", typeof(GameObject)));
+        GameObject path_go = GameObject.Instantiate((GameObject)Resources.Load("Actor/Prefabs/MoveLine", typeof(GameObject)));
         path_go.transform.SetParent(this.transform);
         m_PathLine = path_go.GetComponent<LineRenderer>();
 

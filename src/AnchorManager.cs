@@ -26,7 +26,7 @@ public class AnchorManager : Singleton<AnchorManager>
 	{
 		AnchorManager instance = Singleton<AnchorManager>.GetInstance();
 		// The manager may already be gone during shutdown when spots are destroyed.
-		if (!((Object)instance == (Object)null))
+		if (!(instance == null))
 		{
 			instance.anchors.Remove(anchorSpot.AnchorLocation);
 		}

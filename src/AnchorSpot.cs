@@ -17,16 +17,16 @@ public class AnchorSpot : MonoBehaviour, IShellComponent
 	private void Awake()
 	{
 		// Falls back to an Animator on the same object when none is assigned in the inspector.
-		if ((Object)animator == (Object)null)
+		if (animator == null)
 		{
 			animator = GetComponent<Animator>();
-			if ((Object)animator != (Object)null)
+			if (animator != null)
 			{
 				Debug.LogWarningFormat("[Anchor:{0}] anchor animator wasnt hooked up - found an animator to use instead - please hook me up!", new object[1] { base.name });
 			}
 		}
 		// Cached so that Show, Hide and IsVisible skip the animator when there is none.
-		hasAnimator = (Object)animator != (Object)null;
+		hasAnimator = animator != null;
 		AnchorManager.Register(this);
 	}
 

@@ -21,7 +21,7 @@ public class Buildstring : MonoBehaviour, IShellComponent
 		}
 		else
 		{
-			Object.Destroy((Object)base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 

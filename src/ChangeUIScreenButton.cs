@@ -12,7 +12,7 @@ public class ChangeUIScreenButton : MonoBehaviour
 
 	public void OnClick()
 	{
-		Debug.Log((object)"Clicked...");
+		Debug.Log("Clicked...");
 		List<global::FrontendFramework.Tasks.CoreTasks.Task> list = new List<global::FrontendFramework.Tasks.CoreTasks.Task>();
 		list.Add(new DebugLogTask("Transitioning to targetScreen"));
 		// Runs after the log task because both sit in one sequence.

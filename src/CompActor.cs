@@ -1700,7 +1700,7 @@ public class CompActor : Actor
             if (m_Focus >= action_def.m_FocusSelfMin &&
                 m_Focus <= action_def.m_FocusSelfMax)
                 {
-                    float health_percent = (float)MathN.Map (num_interacting, 0, 3, 0.25f, 0.5f);
+                    float health_percent = MathN.Map (num_interacting, 0, 3, 0.25f, 0.5f);
                     if (action_def.m_HealthSelfAdjust > 0)
                     {
                         if (m_Health <= 2 || (float)m_Health / (float)m_ActorDefinition.m_MaxHealth <= health_percent)
@@ -1710,14 +1710,14 @@ public class CompActor : Actor
                         }
                     }
                     
-                    float focus_percent = (float)MathN.Map (num_interacting, 0, 3, 1, 4);
+                    float focus_percent = MathN.Map (num_interacting, 0, 3, 1, 4);
                     if (action_def.m_FocusSelfAdjust > 0 && m_Focus <= focus_percent)
                     {
                         UnityEngine.Debug.Log (GetName() + " retreating for focus.");
                         return true;
                     }
 
-                    float ammo_fraction = (float)MathN.Map(num_interacting, 0, 3, 0.1f, 0.25f);
+                    float ammo_fraction = MathN.Map(num_interacting, 0, 3, 0.1f, 0.25f);
                     if (action_def.m_ReloadGun && HasWeapon() && m_Weapon.m_Clips > 0 &&  (float)m_Weapon.m_Ammunition / 
                         (float)m_Weapon.GetWeaponData().m_ShotsPerClip <= ammo_fraction)
                     {

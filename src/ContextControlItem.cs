@@ -38,7 +38,7 @@ public class ContextControlItem : MonoBehaviour
                 {
                     // The modification value is used as an index into the map design's stash item
                     // collections.
-                    int itemIndex = (int)data.Value;
+                    int itemIndex = data.Value;
                     MetagameManager manager = GameObject.FindObjectOfType<MetagameManager>();
                     int minCost = manager.currentMetamapDesign.StashItems[itemIndex].minCost;
                     int maxCost = manager.currentMetamapDesign.StashItems[itemIndex].maxCost;
@@ -63,7 +63,7 @@ public class ContextControlItem : MonoBehaviour
             {
                 if (data.Type == NodeModification.ModificationType.StashWeapon)
                 {
-                    int itemIndex = (int)data.Value;
+                    int itemIndex = data.Value;
                     MetagameManager manager = GameObject.FindObjectOfType<MetagameManager>();
                     int minCost = manager.currentMetamapDesign.StashItems[itemIndex].minCost;
                     int maxCost = manager.currentMetamapDesign.StashItems[itemIndex].maxCost;

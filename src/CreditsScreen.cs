@@ -61,7 +61,7 @@ public class CreditsScreen : UIScreen
                 }
                 currentUnion = Instantiate(Union, CreditList.transform);
 
-                var creditsTitle = Instantiate(JobTitlePrefab, currentUnion, false) as RectTransform;
+                var creditsTitle = Instantiate(JobTitlePrefab, currentUnion, false);
                 // Removes the brackets. For example, "[Design]" gives "Design", which is then
                 // tried as a localization term.
                 string titleText = line.Substring(1, line.Length - 2);

@@ -183,8 +183,8 @@ public class MapCompleteScreen : UIScreenWithTaskMetaprogramming
 		}
 		else
         {
-			// ParWeapons is truncated to int before comparing.
-			new_Variety = _stats.GetNumUsedWeapons() >= (int)(_map_data.ParWeapons);
+			// Counts distinct weapons used; using exactly the par number still earns the award.
+			new_Variety = _stats.GetNumUsedWeapons() >= _map_data.ParWeapons;
 			rankStateMap[Ranking.Variety] = new_Variety ? RankingState.NewlyEarned : RankingState.NotAchieved;
 			if (new_Variety)
 			{

@@ -67,7 +67,7 @@ public class Overlay : MonoBehaviour, IShellComponent
 		previous = (IsEnabled = visible);
 		Color color = overlay.color;
 		color.a = (visible ? 1 : 0);
-		((Graphic)overlay).color = color;
-		overlay.canvasRenderer.SetAlpha(((Graphic)overlay).color.a);
+		overlay.color = color;
+		overlay.canvasRenderer.SetAlpha(overlay.color.a);
 	}
 }

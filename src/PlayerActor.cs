@@ -192,7 +192,7 @@ public class PlayerActor : Actor
 
 
 		/************************ONE TIME SHOOT ANGLE LINE POOL******************/
-		GameObject shoot_ang_triangle_prefab = (GameObject)Instantiate(Resources.Load<GameObject>("Actor/Prefabs/ShootTriangle"));
+		GameObject shoot_ang_triangle_prefab = Instantiate(Resources.Load<GameObject>("Actor/Prefabs/ShootTriangle"));
 		shoot_ang_triangle_prefab.transform.SetParent(transform);
 		shoot_ang_triangle_prefab.SetActive(false);
 		m_ShootingActorIndicatorPool.Add(shoot_ang_triangle_prefab);
@@ -1963,7 +1963,7 @@ public class PlayerActor : Actor
 			// never empties before index 0 is taken.
 			if(m_ShootingActorIndicatorPool.Count <= 1)
 			{
-				GameObject prefab = (GameObject)Instantiate(Resources.Load<GameObject>("Actor/Prefabs/ShootTriangle"));
+				GameObject prefab = Instantiate(Resources.Load<GameObject>("Actor/Prefabs/ShootTriangle"));
 				prefab.transform.SetParent(transform);
 				prefab.SetActive(false);
 				m_ShootingActorIndicatorPool.Add(prefab);

@@ -37,7 +37,7 @@ public class SelectorGroupControl : MonoBehaviour
 		if (content != null && content.Count != 0)
 		{
 			headerText.text = content[index].itemName;
-			if ((Object)infoText != (Object)null)
+			if (infoText != null)
 			{
 				infoText.text = content[index].itemDiscription;
 			}

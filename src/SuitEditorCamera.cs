@@ -24,14 +24,14 @@ public class SuitEditorCamera : MonoBehaviour
 
 	public void EnableCamera()
 	{
-		((Component)camera).gameObject.SetActive(true);
-		((Behaviour)camera).enabled = true;
+		camera.gameObject.SetActive(true);
+		camera.enabled = true;
 	}
 
 	public void DisableCamera()
 	{
-		((Component)camera).gameObject.SetActive(false);
-		((Behaviour)camera).enabled = false;
+		camera.gameObject.SetActive(false);
+		camera.enabled = false;
 	}
 
 	public void SetPOI(SuitItemSlot slot)
@@ -43,9 +43,9 @@ public class SuitEditorCamera : MonoBehaviour
 			{
 				if (currentPOI != null)
 				{
-					((Behaviour)currentPOI.cam).enabled = false;
+					currentPOI.cam.enabled = false;
 				}
-				((Behaviour)cameraPointsOfInterest.cam).enabled = true;
+				cameraPointsOfInterest.cam.enabled = true;
 				currentPOI = cameraPointsOfInterest;
 				break;
 			}

@@ -43,7 +43,7 @@ public class TaskManager : Singleton<TaskManager>
 				// frame.
 				if (status == global::FrontendFramework.Tasks.CoreTasks.Task.Status.Failed)
 				{
-					Debug.LogError((object)"[TASKMANAGER] Task has failed!! TODO proper task error handling, sorry this isnt helpful");
+					Debug.LogError("[TASKMANAGER] Task has failed!! TODO proper task error handling, sorry this isnt helpful");
 					flag = false;
 				}
 				else if (status == global::FrontendFramework.Tasks.CoreTasks.Task.Status.Finished)
@@ -121,7 +121,7 @@ public class TaskManager : Singleton<TaskManager>
 	{
 		if (currentTask != null)
 		{
-			Debug.LogError((object)"[TASKMANAGER] trying to start a task before the previous task has been cleaned up correctly");
+			Debug.LogError("[TASKMANAGER] trying to start a task before the previous task has been cleaned up correctly");
 		}
 		if (tasks.Count != 0)
 		{

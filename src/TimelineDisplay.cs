@@ -140,7 +140,7 @@ public class TimelineDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // entries as its loop.
         for (int tick = 0; tick < 9; ++tick)
         {
-            float time_value = (-1.0f - (0.1f * (float)(tick + 1))) * anchor_to_secs + 0.5f;
+            float time_value = (-1.0f - (0.1f * (tick + 1))) * anchor_to_secs + 0.5f;
             m_TimePipsNegTwo[tick].anchorMin = new Vector2(time_value, 1.0f);
             m_TimePipsNegTwo[tick].anchorMax = new Vector2(time_value, 1.0f);
             // Pips are 3x3 squares, 13.5 to 16.5 units below the top.
@@ -156,7 +156,7 @@ public class TimelineDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
         for (int tick = 0; tick < 9; ++tick)
         {
-            float time_value = (0.0f - (0.1f * (float)(tick + 1))) * anchor_to_secs + 0.5f;
+            float time_value = (0.0f - (0.1f * (tick + 1))) * anchor_to_secs + 0.5f;
             m_TimePipsNegOne[tick].anchorMin = new Vector2(time_value, 1.0f);
             m_TimePipsNegOne[tick].anchorMax = new Vector2(time_value, 1.0f);
             m_TimePipsNegOne[tick].offsetMin = new Vector2(-1.5f, -16.5f);
@@ -172,7 +172,7 @@ public class TimelineDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Between whole and half seconds only four pips fit: 0.1 to 0.4s here.
         for (int tick = 0; tick < 4; ++tick)
         {
-            float time_value = (0.0f + (0.1f * (float)(tick + 1))) * anchor_to_secs + 0.5f;
+            float time_value = (0.0f + (0.1f * (tick + 1))) * anchor_to_secs + 0.5f;
             m_TimePips05[tick].anchorMin = new Vector2(time_value, 1.0f);
             m_TimePips05[tick].anchorMax = new Vector2(time_value, 1.0f);
             m_TimePips05[tick].offsetMin = new Vector2(-1.5f, -16.5f);
@@ -187,7 +187,7 @@ public class TimelineDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
         for (int tick = 0; tick < 4; ++tick)
         {
-            float time_value = (0.5f + (0.1f * (float)(tick + 1))) * anchor_to_secs + 0.5f;
+            float time_value = (0.5f + (0.1f * (tick + 1))) * anchor_to_secs + 0.5f;
             m_TimePips1[tick].anchorMin = new Vector2(time_value, 1.0f);
             m_TimePips1[tick].anchorMax = new Vector2(time_value, 1.0f);
             m_TimePips1[tick].offsetMin = new Vector2(-1.5f, -16.5f);
@@ -202,7 +202,7 @@ public class TimelineDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
         for (int tick = 0; tick < 4; ++tick)
         {
-            float time_value = (1.0f + (0.1f * (float)(tick + 1))) * anchor_to_secs + 0.5f;
+            float time_value = (1.0f + (0.1f * (tick + 1))) * anchor_to_secs + 0.5f;
             m_TimePips15[tick].anchorMin = new Vector2(time_value, 1.0f);
             m_TimePips15[tick].anchorMax = new Vector2(time_value, 1.0f);
             m_TimePips15[tick].offsetMin = new Vector2(-1.5f, -16.5f);
@@ -217,7 +217,7 @@ public class TimelineDisplay : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
         for (int tick = 0; tick < 4; ++tick)
         {
-            float time_value = (1.5f + (0.1f * (float)(tick + 1))) * anchor_to_secs + 0.5f;
+            float time_value = (1.5f + (0.1f * (tick + 1))) * anchor_to_secs + 0.5f;
             m_TimePips2[tick].anchorMin = new Vector2(time_value, 1.0f);
             m_TimePips2[tick].anchorMax = new Vector2(time_value, 1.0f);
             m_TimePips2[tick].offsetMin = new Vector2(-1.5f, -16.5f);

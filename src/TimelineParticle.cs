@@ -71,7 +71,7 @@ public class TimelineParticle : MonoBehaviour
                 resourceString = "Effects/VFX_Gun_MuzzleFlash";
                 break;
         }
-        PooledParticle pooledParticle = ((GameObject)Resources.Load(resourceString) as GameObject).GetComponent<PooledParticle>();
+        PooledParticle pooledParticle = Resources.Load<GameObject>(resourceString).GetComponent<PooledParticle>();
         TimelineParticle tp = pooledParticle.Pool.Take().GetComponent<TimelineParticle>();
         tp.m_PooledParticle = pooledParticle;
         TimelineHandler.Instance.AddTimelineParticle(tp);

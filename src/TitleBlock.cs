@@ -51,9 +51,9 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 		isSupertitleVisible = false;
 		isTitleVisible = false;
 		isSubtitleVisible = false;
-		((Component)Supertitle).gameObject.SetActive(false);
+		Supertitle.gameObject.SetActive(false);
 		Title.gameObject.SetActive(false);
-		((Component)Subtitle).gameObject.SetActive(false);
+		Subtitle.gameObject.SetActive(false);
 		SetSubtitleMode(budget: false);
 	}
 
@@ -101,13 +101,13 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 	{
 		isSupertitleVisible = supertitle;
 		SupertitleAnimator.SetEnabled(isSupertitleVisible);
-		((Component)Supertitle).gameObject.SetActive(supertitle);
+		Supertitle.gameObject.SetActive(supertitle);
 		isTitleVisible = title;
 		TitleAnimator.SetEnabled(isTitleVisible);
 		Title.gameObject.SetActive(title);
 		isSubtitleVisible = subtitle;
 		SubtitleAnimator.SetEnabled(isSubtitleVisible);
-		((Component)Subtitle).gameObject.SetActive(subtitle);
+		Subtitle.gameObject.SetActive(subtitle);
 	}
 
 	/// <summary>
@@ -116,8 +116,8 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 	public void SetSubtitleMode(bool budget)
 	{
 		isSubtitleInBudgetMode = budget;
-		((Component)SubtitleCointValue).gameObject.SetActive(budget);
-		((Component)SubtitleIcon).gameObject.SetActive(budget);
+		SubtitleCointValue.gameObject.SetActive(budget);
+		SubtitleIcon.gameObject.SetActive(budget);
 	}
 
 	public void SetSupertitle(GameString newSupertitle)
@@ -126,18 +126,18 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 		// A null value stores null and leaves the text and visibility untouched.
 		if (currentSupertitle != null)
 		{
-			Localize component = ((Component)Supertitle).GetComponent<Localize>();
+			Localize component = Supertitle.GetComponent<Localize>();
 			// Localized strings go through the Localize term. Plain strings disable Localize so
 			// that it cannot overwrite the text.
 			if (currentSupertitle.IsLocalized)
 			{
-				((Behaviour)component).enabled = true;
+				component.enabled = true;
 				component.Term = newSupertitle.LocalizedValue.mTerm;
 			}
 			else
 			{
-				((Behaviour)component).enabled = false;
-				((TMP_Text)Supertitle).text = (string)newSupertitle;
+				component.enabled = false;
+				Supertitle.text = (string)newSupertitle;
 			}
 			// Setting any text marks the line to be shown on the next Show.
 			isSupertitleVisible = true;
@@ -152,13 +152,13 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 			Localize component = Title.GetComponent<Localize>();
 			if (currentTitle.IsLocalized)
 			{
-				((Behaviour)component).enabled = true;
+				component.enabled = true;
 				component.Term = newTitle.LocalizedValue.mTerm;
 			}
 			else
 			{
-				((Behaviour)component).enabled = false;
-				((TMP_Text)Title).text = (string)newTitle;
+				component.enabled = false;
+				Title.text = (string)newTitle;
 			}
 			isTitleVisible = true;
 		}
@@ -169,16 +169,16 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 		currentSubtitle = newSubtitle;
 		if (currentSubtitle != null)
 		{
-			Localize component = ((Component)Subtitle).GetComponent<Localize>();
+			Localize component = Subtitle.GetComponent<Localize>();
 			if (currentSubtitle.IsLocalized)
 			{
-				((Behaviour)component).enabled = true;
+				component.enabled = true;
 				component.Term = newSubtitle.LocalizedValue.mTerm;
 			}
 			else
 			{
-				((Behaviour)component).enabled = false;
-				((TMP_Text)Subtitle).text = (string)newSubtitle;
+				component.enabled = false;
+				Subtitle.text = (string)newSubtitle;
 			}
 			isSubtitleVisible = true;
 		}
@@ -186,7 +186,7 @@ public class TitleBlock : MonoBehaviour, IShellComponent
 
 	public void SetSubtitleBudgetValue(string value)
 	{
-		((TMP_Text)SubtitleCointValue).text = value;
+		SubtitleCointValue.text = value;
 	}
 
 	public void SetTitles(GameString super, GameString title, GameString sub)

@@ -150,8 +150,8 @@ public class TutorialHandler : MonoBehaviour
         if ((bool)frame)
         {
             showingTutorial = true;
-            GameObject inst_frame = (GameObject)Instantiate(frame);
-            m_CurrentFrame = inst_frame.gameObject;
+            GameObject inst_frame = Instantiate(frame);
+            m_CurrentFrame = inst_frame;
             // False keeps the prefab's local layout instead of its world position.
             inst_frame.transform.SetParent(m_Container, false);
             m_Container.gameObject.SetActive(true);

@@ -14,6 +14,6 @@ public class Version : MonoBehaviour
 
 	private void Awake()
 	{
-		((TMP_Text)label).text = string.Format("{0} {1}", versionText, gameVersion.ToString(includeHash: true, includeDate: false, includeAlpabeticalRevisions: false));
+		label.text = string.Format("{0} {1}", versionText, gameVersion.ToString(includeHash: true, includeDate: false, includeAlpabeticalRevisions: false));
 	}
 }
