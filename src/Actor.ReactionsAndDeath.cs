@@ -229,7 +229,7 @@ public partial class Actor : GridObject
         Vector3 miss_point = target_position + tan * hori_eval + new Vector3(0.0f,vert_eval,0.0f);
         
         Vector3 miss_dif = ((miss_point- m_GunParent.position)).normalized;
-        Vector3 final_point = target_position + miss_dif * miss_distance*(1f);
+        Vector3 final_point = target_position + miss_dif * miss_distance;
         return final_point;
     }
 

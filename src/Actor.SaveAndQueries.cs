@@ -843,8 +843,8 @@ public partial class Actor : GridObject
 
     public string GetStateAsString()
     {
-        // Bit 1 takes priority over crouching for the HUD label.
-        if (StateCheck(1))
+        // STANDING takes priority over crouching for the HUD label.
+        if (StateCheck((int)ActorState.STANDING))
         {
             return "Game/HUD_label_8";
         }

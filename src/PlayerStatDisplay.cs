@@ -160,7 +160,7 @@ public class PlayerStatDisplay : ActorStatDisplay
         if(!value && !m_HealthPulsing)
             m_HealthDangerGradient.alpha = 0;
 
-        if(value && !dead &&  PlayerActor.Instance.StateCheck(1))
+        if(value && !dead &&  PlayerActor.Instance.StateCheck((int)ActorState.STANDING))
         {
             TutorialHandler.Instance.DisplayTutorial(TutorialHandler.m_TutorialHealth);
         }
@@ -210,7 +210,7 @@ public class PlayerStatDisplay : ActorStatDisplay
         if (!value && !m_FocusPulsing)
             m_FocusDangerGradient.alpha = 0;
 
-        if (value && PlayerActor.Instance.StateCheck(1))
+        if (value && PlayerActor.Instance.StateCheck((int)ActorState.STANDING))
         {
             TutorialHandler.Instance.DisplayTutorial(TutorialHandler.m_TutorialFocus);
         }
@@ -293,7 +293,7 @@ public class PlayerStatDisplay : ActorStatDisplay
         if (!value && !m_GunPulsing)
             m_GunDangerGradient.alpha = 0;
 
-        if (value && PlayerActor.Instance.StateCheck(1))
+        if (value && PlayerActor.Instance.StateCheck((int)ActorState.STANDING))
         {
             TutorialHandler.Instance.DisplayTutorial(TutorialHandler.m_TutorialAmmo);
         }
