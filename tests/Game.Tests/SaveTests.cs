@@ -108,27 +108,7 @@ namespace Game.Tests
         [Fact]
         public void MenuButtonsStartANewSaveQuitAndOpenTheArtViewer()
         {
-            new GameObject("GameHandler").AddComponent<GameHandler>();
-            SaveGame old_save = SaveGameHandler.GetInstance().GetCurrentSave();
-            old_save.m_LevelName = "Old Level";
-
-            Click(NewMenuButton(global::MenuButton.Action.NewGame));
-            Frames(1);
-            Assert.NotSame(old_save, SaveGameHandler.GetInstance().GetCurrentSave());
-            Assert.Null(SaveGameHandler.GetInstance().GetCurrentSave().m_LevelName);
-
-            Click(NewMenuButton(global::MenuButton.Action.Exit));
-            Assert.True(Application.quitRequested);
-
-            Click(NewMenuButton(global::MenuButton.Action.ArtViewer));
-            Frames(1);
-            Assert.Equal("Continental_Lobby_Dusk_PreproductionMileStone", SceneManager.GetActiveScene().name);
-        }
-
-        [Fact]
-        public void NewGameFromTheMenuWorksWithNoGameHandlerInTheScene()
-        {
-            // No shipped scene holds a GameHandler: the button reaches it through GameHandler.Instance alone.
+            // No shipped scene holds a GameHandler: the buttons reach it through GameHandler.Instance alone.
             SaveGame old_save = SaveGameHandler.GetInstance().GetCurrentSave();
             old_save.m_LevelName = "Old Level";
 
@@ -137,6 +117,13 @@ namespace Game.Tests
             Assert.NotSame(old_save, SaveGameHandler.GetInstance().GetCurrentSave());
             Assert.Null(SaveGameHandler.GetInstance().GetCurrentSave().m_LevelName);
             Assert.Empty(EngineLoop.Exceptions);
+
+            Click(NewMenuButton(global::MenuButton.Action.Exit));
+            Assert.True(Application.quitRequested);
+
+            Click(NewMenuButton(global::MenuButton.Action.ArtViewer));
+            Frames(1);
+            Assert.Equal("Continental_Lobby_Dusk_PreproductionMileStone", SceneManager.GetActiveScene().name);
         }
 
         private const string LevelName = "Save Level";
