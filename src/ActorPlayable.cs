@@ -341,10 +341,16 @@ using UnityEngine;
         /// <summary>
         /// The mixer always holds the old playable on input 0 and the new one on input 1, and
         /// weight is reset to 0, so each call starts a fresh cross-fade from old to new. Any
-        /// playable that was on input 0 before is disconnected and is no longer evaluated.
+        /// playable that was on input 0 before is destroyed with its inputs, so the graph does not
+        /// grow with each transition.
         /// </summary>
         private void AdvanceMainPlayables(Playable new_current, float replay_duration, bool add_replay = true)
         {
+            if (m_PreviousPlayable.IsValid())
+            {
+                m_PlayableGraph.DestroySubgraph(m_PreviousPlayable);
+            }
+
             //Record new previous, then swap in new Playable for prompted animation
             if (m_CurrentPlayable.IsValid())
             {

@@ -150,7 +150,7 @@ public class AttackAnimData : ScriptableObject
 
     /// <summary>
     /// Input is rounded first because matching uses float equality against whole-degree authored
-    /// angles. StepStrikeFacing has no branch and yields an empty list.
+    /// angles.
     /// </summary>
     public List<AttackClipSet> GetAllClipSetsByAngle(List<AttackClipSet> set_list, AngleType angle_type, float input_angle)
     {
@@ -180,6 +180,14 @@ public class AttackAnimData : ScriptableObject
             foreach (AttackClipSet set in set_list)
             {
                 if (set.m_TargetFacingAngle == input_angle)
+                    facing_clip_set_list.Add(set);
+            }
+        }
+        else if (angle_type == AngleType.StepStrikeFacing)
+        {
+            foreach (AttackClipSet set in set_list)
+            {
+                if (set.m_StepStrikeFacingAngle == input_angle)
                     facing_clip_set_list.Add(set);
             }
         }

@@ -17,7 +17,7 @@ public class FloatingActionButton : FloaterBase
     [SerializeField] private TextMeshProUGUI m_DescriptionText;
 
     /// <summary>
-    /// World-space offset above the target; SetVerticalOffset replaces it.
+    /// Not read: positioning uses FloaterBase's world offset, which SetVerticalOffset sets.
     /// </summary>
     private Vector3 m_Offset = new Vector3(0.0f, 0.5f, 0.0f);
 
@@ -34,7 +34,7 @@ public class FloatingActionButton : FloaterBase
 
     public void SetVerticalOffset(Vector3 offset)
     {
-        m_Offset = offset;
+        m_WorldOffset = offset;
     }
     
     /// <summary>

@@ -226,6 +226,7 @@ public class GridRenderer : MonoBehaviour
             if (!node.GetHex().CanMoveInto()) { continue; }
             if (ignore_list.Contains(start_list[i])) { continue; };
 
+            node.SetSelectableForMove(true);
             HexObject prev_node = node;
             // The first hex counts as one step, so range-1 more hexes follow; e.g. range 3 gives
             // at most 3 hexes per direction.

@@ -16,12 +16,9 @@ public struct HexWallSideBundle {
 }
 
 /// <summary>
-/// Side and top profiles are separate asset types, so each can be created from its own menu.
+/// Side and top profiles are separate asset types, so each can be created from its own menu. The
+/// side profile lives in HexWallProfileSide.cs, as a script asset needs a file of its own name.
 /// </summary>
-[CreateAssetMenu(menuName = "Garnetra Games/Walls/Hex Wall Profile Side")]
-public class HexWallProfileSide : HexWallProfileBase {
-}
-
 [CreateAssetMenu(menuName = "Garnetra Games/Walls/Hex Wall Profile Top")]
 public class HexWallProfileTop : HexWallProfileBase {
 }

@@ -19,7 +19,7 @@ public class EdgeGroup : MonoBehaviour {
   public static int NextEdgeValue {
     get {
       _nextEdge++;
-      MathUtil.Wrap(_nextEdge, 1, 50);
+      _nextEdge = MathUtil.Wrap(_nextEdge, 1, 50);
       return _nextEdge;
     }
   }
@@ -29,7 +29,7 @@ public class EdgeGroup : MonoBehaviour {
       // 100-120 so won't fuck up edge highlighting
 
       _nextGroupValue++;
-      MathUtil.Wrap(_nextGroupValue, 100, 120);
+      _nextGroupValue = MathUtil.Wrap(_nextGroupValue, 100, 120);
       return _nextGroupValue;
     }
   }
@@ -76,7 +76,7 @@ public class PrefabMeshVariation : GeneratedMeshBase {
       PopulateFields();
     }
 
-    // Example: an edge value of 3 plus one group of 151 gives a delta of 154. A zero delta leaves
+    // Example: an edge value of 3 plus one group of 111 gives a delta of 114. A zero delta leaves
     // the mesh as it is.
     float delta = _individualiseEdges ? EdgeGroup.NextEdgeValue : 0;
 

@@ -89,6 +89,12 @@ public class ReactionAnimData : ScriptableObject
                         return clip_set;
                     }
                     break;
+                case AngleType.StepStrikeFacing:
+                    if (clip_set.m_StepStrikeFacingAngle == query_angle)
+                    {
+                        return clip_set;
+                    }
+                    break;
                 case AngleType.ToTarget:
                     if (clip_set.m_AngleToTarget == query_angle)
                     {
@@ -119,6 +125,12 @@ public class ReactionAnimData : ScriptableObject
                     break;
                 case AngleType.JudoThrowEnd:
                     if (clip_set.m_JudoThrowEndAngle == query_angle)
+                    {
+                        ret_val.Add(clip_set);
+                    }
+                    break;
+                case AngleType.StepStrikeFacing:
+                    if (clip_set.m_StepStrikeFacingAngle == query_angle)
                     {
                         ret_val.Add(clip_set);
                     }

@@ -58,9 +58,11 @@ public class SettingsPage : MonoBehaviour
                 newSlider.transform.SetParent(TargetPanel, false);
                 newSlider.DataboundLabel.Text = new GameString(variable.SettingName.mTerm, true);
                 newSlider.DataboundLabel.Apply();
-                // Setting the value before the min and max are assigned can clamp it to the
+                // The min and max are assigned before the value, so it is not clamped to the
                 // slider's default range. Invoking onValueChanged pushes the value to listeners
                 // such as a value label.
+                newSlider.Slider.minValue = s.MinValue;
+                newSlider.Slider.maxValue = s.MaxValue;
                 newSlider.Slider.value = (float)s;
                 newSlider.Slider.onValueChanged.Invoke((float)s);
 
@@ -69,8 +71,6 @@ public class SettingsPage : MonoBehaviour
                 newSlider.Slider.GetComponent<SliderEndDragEvent>().EndDrag += (val) => {
                     s.RuntimeValue = val;
                 };
-                newSlider.Slider.minValue = s.MinValue;
-                newSlider.Slider.maxValue = s.MaxValue;
                 newSlider.Slider.interactable = variable.IsEnabledInMenu;
 
             }

@@ -154,6 +154,21 @@ namespace Game.Tests
             Assert.Equal("right_close", data.GetAngleAddRight(true));
         }
 
+        [Fact]
+        public void StepStrikeFacingAnglesFindTheirClipSets()
+        {
+            ReactionAnimData reactions = ScriptableObject.CreateInstance<ReactionAnimData>();
+            ReactionClipSet turned = new ReactionClipSet { m_StepStrikeFacingAngle = 60f };
+            reactions.m_ReactionClipSetList = new List<ReactionClipSet> { new ReactionClipSet(), turned };
+            Assert.Equal(new[] { turned }, reactions.GetClipSetListByAngle(ReactionAnimData.AngleType.StepStrikeFacing, 60f));
+            Assert.Same(turned, reactions.GetClipByAngle(reactions.m_ReactionClipSetList, ReactionAnimData.AngleType.StepStrikeFacing, 60f));
+
+            AttackAnimData attacks = ScriptableObject.CreateInstance<AttackAnimData>();
+            AttackAnimData.AttackClipSet step = new AttackAnimData.AttackClipSet { m_StepStrikeFacingAngle = 60f };
+            List<AttackAnimData.AttackClipSet> sets = new List<AttackAnimData.AttackClipSet> { new AttackAnimData.AttackClipSet(), step };
+            Assert.Equal(new[] { step }, attacks.GetAllClipSetsByAngle(sets, AttackAnimData.AngleType.StepStrikeFacing, 60f));
+        }
+
         // ---- push geometry ----
 
         [Fact]
@@ -262,6 +277,10 @@ namespace Game.Tests
             Assert.Equal(6, ends.Count);
             for (int i = 0; i < 6; i++)
                 Assert.Equal(range - 1, HexHelper.Distance(HexHelper.GetCoordsFromPosition(starts[i]), HexHelper.GetCoordsFromPosition(ends[i])));
+
+            // The selection offers the same lines: range hexes each way, the first included.
+            level.Grid.SetMoveSelection(H(3, 3), range, MovePattern.Linear);
+            Assert.Equal(6 * range, Object.FindObjectsOfType<HexObject>().Count(h => h.GetSelectableForMove()));
         }
     
         [Theory]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Playables;
 using Xunit;
 
 namespace Game.Tests
@@ -42,6 +43,11 @@ namespace Game.Tests
 
             Assert.Equal(new HexCoordinates(3, 1), level.Player.GetLocation());
             Assert.Equal(new[] { new HexCoordinates(2, 1), new HexCoordinates(3, 1) }, steps.Distinct());
+
+            // Each clip change destroys the clip it replaced, so after the walk the graph holds only the
+            // main mixer, the clip fading out and the current one.
+            object actor_playable = Inspector.Get<object>(level.Player, "m_ActorPlayable");
+            Assert.Equal(3, Inspector.Get<PlayableGraph>(actor_playable, "m_PlayableGraph").GetPlayableCount());
         }
     
         [Fact]
@@ -177,6 +183,13 @@ namespace Game.Tests
             WeaponPickup dropped = level.Level.GetWeaponSpawn(enemy.GetLocation());
             Assert.NotNull(dropped);
             Assert.Equal("pistol", dropped.GetWeapon().m_WeaponData);
+
+            // Its pickup button floats over it, higher when given a vertical offset.
+            FloatingActionButton button = Inspector.Get<FloatingActionButton>(dropped, "m_Button");
+            float level_with = button.GetComponent<RectTransform>().anchoredPosition.y;
+            button.SetVerticalOffset(Vector3.up);
+            button.UpdatePosition();
+            Assert.True(button.GetComponent<RectTransform>().anchoredPosition.y > level_with);
         }
     }
 }

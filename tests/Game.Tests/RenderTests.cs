@@ -266,6 +266,10 @@ namespace Game.Tests
             float edge = blue - 1f - group.Value;
             Assert.True(edge >= 2f && edge == Mathf.Round(edge), "edge value " + edge);
             Assert.All(generated.colors, c => Assert.Equal(blue, c.b));
+            // Group values stay in 100..119 and edge values in 1..49, however many are handed out.
+            Assert.InRange(group.Value, 100, 119);
+            for (int i = 0; i < 60; i++)
+                Assert.InRange(EdgeGroup.NextEdgeValue, 1, 49);
         }
 
         [Fact]

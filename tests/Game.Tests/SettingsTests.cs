@@ -63,7 +63,11 @@ namespace Game.Tests
             Assert.Equal(new[] { "Display", "Audio", "Graphics", "Game" }, groups);
 
             // Audio: a slider per volume; moving one sets the variable (two decimals) and its Wwise RTPC.
+            // A value outside the slider's default 0..1 shows as it is, within the setting's own range.
+            Variable<FloatSetting>("VoiceVolume").MaxValue = 100f;
+            Variable<FloatSetting>("VoiceVolume").RuntimeValue = 50f;
             Transform page = OpenGroup("Audio");
+            Assert.Equal(50f, Control<Slider>(page, "Settings/VoiceVolume").value);
             Assert.Equal(4, page.GetComponentsInChildren<Slider>().Length);
             Slider master = Control<Slider>(page, "Settings/MasterVolume");
             Assert.Equal(1f, master.value);

@@ -193,6 +193,24 @@ namespace UnityEngine.Playables
             m_Data.playing = false;
         }
 
+        public int GetPlayableCount() { return Data.nodes.Count; }
+
+        /// <summary>Destroys the playable and everything that feeds it, and frees the input it fed.</summary>
+        public void DestroySubgraph<U>(U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().Node;
+            if (node.output != null) node.output.inputs.Find(p => p.source == node).source = null;
+            node.output = null;
+            DestroyNode(node);
+        }
+
+        static void DestroyNode(PlayableNode node)
+        {
+            node.destroyed = true;
+            node.graph.nodes.Remove(node);
+            foreach (var p in node.inputs) if (p.source != null) DestroyNode(p.source);
+        }
+
         public void Evaluate() { Evaluate(0f); }
 
         /// <summary>Advances, once each, every playing node reachable from an output by deltaTime (after its delay).</summary>
